@@ -1,0 +1,21 @@
+using System.Runtime.CompilerServices;
+using System.ComponentModel;
+
+namespace Killer.Core
+{
+    public class ObservableObject : INotifyPropertyChanged
+    {
+        //This doesn't have a backing field so it is fine to be an event.  should never
+        //be set by the tools we use, hence this would only be fired from us anyways
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// CallerMemberName fills name when it is omitted. For example, a call with no argument
+        /// inside a setter passes that property's name.
+        /// </summary>
+        protected void OnPropertyChanged([CallerMemberName] string name = null)
+        {
+            this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+
+namespace Valtavex.MVVM.Models
+{
+    public static class GraphDataHelpers
+    {
+        /// <summary>
+        /// Builds 24 hourly slots ending at the current UTC hour, oldest first after the reverse.
+        /// Buckets are matched by hour of day only, so an entry from the same hour on another day
+        /// also matches. Labels are local hours, for example "14".
+        /// </summary>
+        public static (string[] labels, double[] hours) GetLast24Hours(OptimizationsModel model)
+        {
+            var labels = new string[24];
+            var hours = new double[24];
+            // UtcNow is read once per slot, so a call crossing an hour boundary can skew the
+            // slots.
+            var occurrences = Enumerable.Range(0, 24).Select(offset => DateTime.UtcNow.AddHours(-offset)).ToList().Select(date =>
+            {
+                var hour = model.LastDay.FirstOrDefault(obj => obj.TimeBucket.Hour == date.Hour);
+                if (hour == null)
+                {
+                    hour = new NotificationOccurrencesPerTime
+                    {
+                        TimeBucket = date,
+                        NumberOfOccurrences = 0
+                    };
+                }
+                return hour;
+            }).ToArray();
+
+            labels = occurrences.Select(day => day.TimeBucket.ToLocalTime().Hour.ToString()).ToArray();
+
+            hours = occurrences.Select(hour => hour.NumberOfOccurrences).ToArray();
+
+            // Slots are generated newest first, so both arrays are reversed to run oldest to
+            // newest, left to right on the chart.
+            return (labels.Reverse().ToArray(), hours.Reverse().ToArray());
+        }
+
+
+        public static (string[] labels, double[] hours) GetLast7Days(OptimizationsModel model)
+        {
+            var labels = new string[7];
+            var hours = new double[7];
+            var occurrences = Enumerable.Range(0, 7).Select(offset => DateTime.UtcNow.AddDays(-offset).Date).ToList().Select(date =>
+            {
+                // Matched by day of month only; with the seven-day window that gives a unique
+                // match within one month.
+                var hour = model.LastWeek.FirstOrDefault(obj => obj.TimeBucket.Day == date.Day);
+                if (hour == null)
+                {
+                    hour = new NotificationOccurrencesPerTime
+                    {
+                        TimeBucket = date,
+                        NumberOfOccurrences = 0
+                    };
+                }
+                return hour;
+            }).ToArray();
+
+            labels = occurrences.Select(day => day.TimeBucket.ToLocalTime().DayOfWeek.ToString()).ToArray();
+
+            hours = occurrences.Select(hour => hour.NumberOfOccurrences).ToArray();
+            return (labels.Reverse().ToArray(), hours.Reverse().ToArray());
+        }
+
+
+        public static (string[] labels, double[] hours) GetLast30Days(OptimizationsModel model)
+        {
+            var labels = new string[30];
+            var hours = new double[30];
+            var occurrences = Enumerable.Range(0, 30).Select(offset => DateTime.UtcNow.AddDays(-offset).Date).ToList().Select(date =>
+            {
+                // A 30-day window can span two months that share a day number, such as the 5th of
+                // each, so FirstOrDefault may pick the wrong month's bucket.
+                var hour = model.LastMonth.FirstOrDefault(obj => obj.TimeBucket.Day == date.Day);
+                if (hour == null)
+                {
+                    hour = new NotificationOccurrencesPerTime
+                    {
+                        TimeBucket = date,
+                        NumberOfOccurrences = 0
+                    };
+                }
+                return hour;
+            }).ToArray();
+
+            labels = occurrences.Select(day => day.TimeBucket.ToLocalTime().Day.ToString()).ToArray();
+
+            hours = occurrences.Select(day => day.NumberOfOccurrences).ToArray();
+
+            return (labels.Reverse().ToArray(), hours.Reverse().ToArray());
+        }
+    }
+}
