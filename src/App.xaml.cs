@@ -3,8 +3,7 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
-using Killer.DataAccess.Globals;
-using Killer.Localization;
+using static Killer.DataAccess.Globals;
 using Killer.MVVM.Models;
 using Killer.MVVM.Views;
 using Killer.MVVM.ViewModels;
@@ -53,9 +52,9 @@ namespace Killer
             services.AddSingleton<BlueToothViewModel>();
             services.AddSingleton<AutoOverclockingViewModel>();
             services.AddSingleton<INavigationService, NavigationService>();
-            // Navigation resolves view models by runtime Type through this delegate. Any type
-            // passed in must be registered above, or GetRequiredService throws.
-            services.AddSingleton<Func<Type, Killer.Core.ViewModel>>(serviceProvider => viewModelType => (Killer.Core.ViewModel)serviceProvider.GetRequiredService(viewModelType));
+            // Navigation creates a new view model of the runtime Type for each visit through this
+            // delegate, because a page's view disposes its view model when it unloads.
+            services.AddSingleton<Func<Type, Killer.Core.ViewModel>>(serviceProvider => viewModelType => (Killer.Core.ViewModel)ActivatorUtilities.CreateInstance(serviceProvider, viewModelType));
         }
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -76,6 +75,7 @@ namespace Killer
                     Shutdown();
                     return;
                 }
+                Killer.Toasts.ToastHelper.SetUpToastFramework(Assembly.GetExecutingAssembly().GetName().Name);
 
                 _curWindow = _serviceProvider.GetRequiredService<MainWindow>();
                 if (isMinimized == true)

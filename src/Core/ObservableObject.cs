@@ -17,5 +17,17 @@ namespace Killer.Core
         {
             this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
+
+        /// <summary>
+        /// Stores the value and raises PropertyChanged, only when the value really changes.
+        /// </summary>
+        protected void SetProperty<T>(ref T field, T value, [CallerMemberName] string name = null)
+        {
+            if (!Equals(field, value))
+            {
+                field = value;
+                OnPropertyChanged(name);
+            }
+        }
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Killer.MVVM.Models;
 using System.ComponentModel;
-using KUIHelper;
+using static Killer.DataAccess.KUIHelper;
 using System.Runtime.CompilerServices;
 
 namespace Killer.DataAccess
@@ -49,6 +49,10 @@ namespace Killer.DataAccess
             }
         }
         private bool _isWifiAnalyzer_AuthOnlyEnabled;
+
+        public Dictionary<BandID, string> DictBandConfigToStr;
+
+        private BandID _wifiAnalyzerBandConfig;
 
         public BandID WifiAnalyzerBandConfig
         {

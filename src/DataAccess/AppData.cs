@@ -33,6 +33,7 @@ namespace Killer.DataAccess
         public AppData(string name, string frname, string Category) : this(name, frname, Category, TimeSpan.Zero, TimeSpan.Zero) { }
         public string categoryStr = "";
         public string typeStr = "";
+        public ServiceHelper.CategoryID categoryID;
         public string friendlyname;
         public TimeSpan TotalTimeDay;
         public TimeSpan TotalTimeWeek;

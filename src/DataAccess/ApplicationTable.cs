@@ -1,8 +1,6 @@
 using Killer.MVVM.Models;
 using Killer.MVVM.ViewModels;
-using KillerDevelopment;
 using KillerService;
-using KUIGlobals;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,7 +1,5 @@
 using Killer.MVVM.Models;
 using Killer.MVVM.ViewModels;
-using KillerBase.Resources.UI;
-using KUIGlobals;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;

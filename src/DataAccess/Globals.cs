@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Media;
 using UIUtils;
 using Application = System.Windows.Application;
-using ContextMenu = System.Windows.Forms.ContextMenu;
+using ContextMenu = System.Windows.Forms.ContextMenuStrip;
 using LinearGradientBrush = System.Windows.Media.LinearGradientBrush;
 using NotifyIcon = System.Windows.Forms.NotifyIcon;
 
@@ -84,6 +84,7 @@ namespace Killer.DataAccess
             
         };
         
+        public static KUIHelper MainHelper;
         public static UpdateThread updateThread;
 
         public static AccessPointTable APTable;

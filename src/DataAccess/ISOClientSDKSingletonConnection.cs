@@ -1,5 +1,4 @@
 using Intel.IntelConnect.IPC.Sdk.v1;
-using Overclocking.Plugin.ClientSDK;
 using Overclocking.Plugin.ClientSDK.v1;
 using System;
 using System.Threading.Tasks;  

@@ -129,9 +129,77 @@ namespace Killer.DataAccess
 
         private Dictionary<string, Killer.DataAccess.BWItem<IProcessDomainInfo>> _dictionaryPDNameToIItemStatistics = new Dictionary<string, Killer.DataAccess.BWItem<IProcessDomainInfo>>();
 
-        KAPSHelper kaps = new KAPSHelper();
+        public KAPSHelper kaps = new KAPSHelper();
 
         private Dictionary<string, bool> _dictionaryServiceNameToStopAction = new Dictionary<string, bool>();
+
+        public enum BandID
+        {
+            UNSET,
+            BAND24,
+            BAND5,
+            BAND6
+        }
+
+        public enum FilterID
+        {
+            Top3Apps,
+            Top3PinnedApps,
+            Download,
+            Upload,
+            OneMin,
+            TenMins,
+            ThirtyMins,
+            OneHour,
+            TwelveHours,
+            OneDay
+        }
+
+        public enum BTDeviceType
+        {
+            UNKNOWN,
+            AUDIO,
+            DISPLAY,
+            PHONE,
+            KEYBOARD,
+            HEADSET,
+            MOUSE,
+            LAPTOP,
+            MOUSE_LE,
+            KEYBOARD_LE,
+            PRINTER,
+            EARBUDS,
+            SPEAKER,
+            TV
+        }
+
+        public delegate void HighContrastHandler(object sender, bool isHighContrast);
+
+        /// <summary>
+        /// Raised when the system's light/dark mode changes while the saved theme follows the
+        /// system (Midnight).
+        /// </summary>
+        public event Action UIThemeAutoChanged;
+
+        public StatusFlags SavedStatus { get; set; }
+
+        private bool _isHighContrast;
+
+        private bool _ShowedLocationPopup;
+
+        // Bluetooth caches kept between scans, keyed by device address.
+        public Dictionary<ulong, string> batteryLevel = new Dictionary<ulong, string>();
+        public Dictionary<ulong, int> timeoutForBatteryLevel = new Dictionary<ulong, int>();
+        public Dictionary<ulong, string> leAppearance = new Dictionary<ulong, string>();
+
+        private void SystemEvents_UserPreferenceChanged(object sender, UserPreferenceChangedEventArgs e)
+        {
+            // The light/dark mode is a General preference; only Midnight follows it.
+            if (e.Category == UserPreferenceCategory.General && GetUISkinConfigAttribute(2) == (int)UIColorTheme.Midnight)
+            {
+                UIThemeAutoChanged?.Invoke();
+            }
+        }
 
         public void Initialize()
         {

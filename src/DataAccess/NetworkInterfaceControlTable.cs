@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -10,6 +11,10 @@ namespace Killer.DataAccess
     public partial class NetworkInterfaceControlTable : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
+
+        public ObservableCollection<INetworkInterfaceInfoDetailed> networkInterfaces;
+
+        public INetworkInterfaceInfoDetailed selectedNetworkInterface;
 
         protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {

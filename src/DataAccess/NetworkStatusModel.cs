@@ -3,13 +3,13 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Media;
-using static Killer.Globals;
+using static Killer.DataAccess.Globals;
 using UIUtils;
 using KillerServiceIPCv2;
 
 namespace Killer.DataAccess
 {
-    public partial class DoubleShotInfo 
+    public partial class DoubleShotInfo : INotifyPropertyChanged
     { 
    
         /// <summary>
@@ -20,6 +20,7 @@ namespace Killer.DataAccess
         private bool _isMoreThanOneConnected;
         private bool _is24H2LocationOff;
         private string _errorMsg = "";
+        private ServiceHelper.MyMultiInterfaceMode _mode;
         public event PropertyChangedEventHandler PropertyChanged;
 
 

@@ -18,8 +18,8 @@ namespace Killer.DataAccess
         {
             LastDay,
             Last7Days,
-            Last30Days
-
+            Last30Days,
+            AllSensors
         }
         public static readonly Dictionary<OptimizationFilterType, string> FilterTypesLabels =
         new Dictionary<OptimizationFilterType, string>
@@ -28,6 +28,24 @@ namespace Killer.DataAccess
             { OptimizationFilterType.Last7Days, KStringDB.KStringDB.LastWeek },
             { OptimizationFilterType.Last30Days, KStringDB.KStringDB.LastMonth }
         };
+
+        /// <summary>
+        /// The time filters a chart offers, one per entry of FilterTypesLabels.
+        /// </summary>
+        public static ObservableCollection<KeyValuePair<OptimizationFilterType, string>> GetOptimizationTypeFilterList()
+        {
+            return new ObservableCollection<KeyValuePair<OptimizationFilterType, string>>(FilterTypesLabels);
+        }
+
+        /// <summary>
+        /// The signal strength of each access point in the table on the given band, the
+        /// interference it brings to that band.
+        /// </summary>
+        public static List<double> GetInterferenceValues(KUIHelper.BandID band)
+        {
+            string bandStr = Globals.APTable.DictBandConfigToStr[band];
+            return Globals.APTable.fullColl.Where(ap => ap.Band == bandStr).Select(ap => ap.SignalStrength).ToList();
+        }
 
 
 

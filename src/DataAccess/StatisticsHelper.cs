@@ -7,12 +7,9 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using KillerServiceIPCv2;
 using Killer.MVVM.Models;
-using Killer.Service;
-using Killer.MVVM.Controls;
 using AnalyticsDataAccess;
 using Microsoft.Extensions.Logging.Abstractions;
 using Killer.KStringDB;
-using Killer.MVVM.FrontEnd.NetworkAccessPoints;
 
 namespace Killer.DataAccess
 {

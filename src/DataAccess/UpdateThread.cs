@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using UIUtils;
 using Killer.DataAccess;
-using TestPing;
-using TrafficInfoHelper;
 
 namespace Killer.DataAccess
 {

@@ -11,7 +11,7 @@ using Microsoft.Extensions.Logging;
 using System.Net.NetworkInformation;
 using static UIUtils.ServiceHelper;
 using Killer.MVVM.Models;
-using static UIUtils.KUIHelper;
+using static Killer.DataAccess.KUIHelper;
 using QRCoder;
 using KillerServiceIPCv2;
 using KillerService;

@@ -37,6 +37,9 @@ namespace Killer.Services
             // Private Setter is nessecary because this is called from the viewModel - and that causes a circular assignment
             private set
             {
+                // The page left behind is disposed; a view that shows the new page in its place
+                // never unloads to do it.
+                _currentView?.Dispose();
                 _currentView = value;
                 // PropertyChanged fires before CurrentViewChange, so bindings update before event
                 // subscribers run.

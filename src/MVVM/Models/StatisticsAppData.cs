@@ -10,6 +10,7 @@ namespace Killer.MVVM.Models
         public string Name { get; set; }
         public string Description { get; set; }
         private string CategoryStr { get; set; }
+        public UIUtils.ServiceHelper.CategoryID CategoryID { get; set; }
 
         public TimeSpan TimeSpanTotal { get; set; }
         public long BandwidthTotalBits { get; set; }

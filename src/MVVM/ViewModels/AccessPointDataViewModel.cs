@@ -1,6 +1,5 @@
 using Killer.Core;
-using Killer.DataAccess.Globals;
-using Killer.Helpers;
+using static Killer.DataAccess.Globals;
 using Killer.KStringDB;
 using Killer.MVVM.Models;
 

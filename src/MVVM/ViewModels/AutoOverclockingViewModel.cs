@@ -1,5 +1,5 @@
 using Killer.Core;
-using Killer.DataAccess.Globals;
+using static Killer.DataAccess.Globals;
 using Killer.KStringDB;
 using Killer.MVVM.Models;
 using LiveChartsCore.SkiaSharpView;

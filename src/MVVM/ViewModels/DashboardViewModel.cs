@@ -300,7 +300,7 @@ namespace Killer.MVVM.ViewModels
             NotificationInformation = Globals.NotificationTbl;
             NotificationInformation.OptimizationCollection.CollectionChanged += OnOptimizationChanged;
             OptimizationsList = NotificationInformation.OptimizationCollection;
-            OptimizationFiltersList = new ObservableCollection<KeyValuePair<OptimizationChartHelper.OptimizationFilterType, string>>(OptimizationChartHelper.FilterTypesLabels);
+            OptimizationFiltersList = OptimizationChartHelper.GetOptimizationTypeFilterList();
             // Setting the filter runs LoadOptimizations at once, so OptimizationsList must already
             // be assigned above. At this point OptimizationsWeShowList is still the empty field
             // initializer, so this first draw shows no lines; the next line draws again with the

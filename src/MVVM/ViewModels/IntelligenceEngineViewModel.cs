@@ -314,7 +314,7 @@ namespace Killer.MVVM.ViewModels
 
         public double YMax { get; set; }
 
-        private void OnOptimizationChanged(object sender, PropertyChangedEventArgs e)
+        private void OnOptimizationChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             LoadOptimizations();
         }
@@ -430,10 +430,12 @@ namespace Killer.MVVM.ViewModels
 
         public IntelligenceEngineViewModel()
         {
-            Select24GHzCommand = new KPRelayCommand((a) => { SetBand(KUIHelper.BandID.BAND24); });
-            Select5GHzCommand = new KPRelayCommand((a) => { SetBand(KUIHelper.BandID.BAND5); });
-            Select6GHzCommand = new KPRelayCommand((a) => { SetBand(KUIHelper.BandID.BAND6); });
+            Select24GHzCommand = new RelayCommand((a) => { SetBand(KUIHelper.BandID.BAND24); });
+            Select5GHzCommand = new RelayCommand((a) => { SetBand(KUIHelper.BandID.BAND5); });
+            Select6GHzCommand = new RelayCommand((a) => { SetBand(KUIHelper.BandID.BAND6); });
             Globals.APTable.PropertyChanged += APTable_PropertyChanged;
+            AccessPointList = Globals.APTable.fullColl;
+            FilteredAccessPointsList = Globals.APTable.filteredColl;
 
             try
             {
@@ -459,15 +461,15 @@ namespace Killer.MVVM.ViewModels
                 StaticLogger.logger.SendError(string.Format("Exception in WifiAnalyzer UpdateGraph {0}", ex.Message));
             }
 
-            OptimizationsList = new ObservableCollection<OptimizationsModel>();
+            OptimizationsList = Globals.NotificationTbl.OptimizationCollection;
             OptimizationFiltersList = OptimizationChartHelper.GetOptimizationTypeFilterList();
 
             NotificationList = new ObservableCollection<NotificationModel>();
-            NotificationInformation = new NotificationTable();
+            NotificationInformation = Globals.NotificationTbl;
 
             // The theme handlers rebuild both charts because their paints are read from theme
             // resources at build time.
-            NotificationInformation.PropertyChanged += OnOptimizationChanged;
+            NotificationInformation.OptimizationCollection.CollectionChanged += OnOptimizationChanged;
             ((MainWindow)Application.Current.MainWindow).ThemeChanged += LoadOptimizations;
             ((MainWindow)Application.Current.MainWindow).ThemeChanged += UpdateGraph;
         }
@@ -705,7 +707,7 @@ namespace Killer.MVVM.ViewModels
             // Every handler attached in the constructor is detached here; without it the shared
             // table and the main window would keep this view model alive.
             Globals.APTable.PropertyChanged -= APTable_PropertyChanged;
-            NotificationInformation.PropertyChanged -= OnOptimizationChanged;
+            NotificationInformation.OptimizationCollection.CollectionChanged -= OnOptimizationChanged;
             ((MainWindow)Application.Current.MainWindow).ThemeChanged -= LoadOptimizations;
             ((MainWindow)Application.Current.MainWindow).ThemeChanged -= UpdateGraph;
         }

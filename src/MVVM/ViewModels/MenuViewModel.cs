@@ -184,7 +184,7 @@ namespace Killer.MVVM.ViewModels
             // inside the app.
             NavigateHelpCommand = new RelayCommand(o =>
             {
-                Process.Start(KStringDB.KStringDB.SupportURL_NoTranslation);
+                Process.Start(new ProcessStartInfo(KStringDB.KStringDB.SupportURL_NoTranslation) { UseShellExecute = true });
             }, o => true);
 
             NavigateBluetoothCommand = new RelayCommand(o =>

@@ -199,6 +199,8 @@ namespace Killer.MVVM.ViewModels
                 }
             }
         }
+        private BandID _wifiAnalyzerBandConfig;
+
         public BandID WifiAnalyzerBandConfig
         {
             // Setting this also rewrites WABand24/5/6, so each band flag is true only when the

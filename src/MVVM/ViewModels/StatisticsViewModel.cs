@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using UIUtils.ServiceHelper;
+using static UIUtils.ServiceHelper;
 
 namespace Killer.MVVM.ViewModels
 {
@@ -146,12 +146,13 @@ namespace Killer.MVVM.ViewModels
         private void StatisticsInfo_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Lists are rebuilt on any global statistics change, while the chart is rebuilt only
-            // for the seven-day bandwidth property.
+            // once per update, when StatisticsHelper announces the new StatisticsAppDataList (the
+            // seven-day bandwidth is rebuilt in the same update).
             updateLists();
 
             DCAConsent = Globals.StatisticsInfo.DCAConsent;
 
-            if (e.PropertyName == "BandwidthPast7Days")
+            if (e.PropertyName == "StatisticsAppDataList")
                 updateBars();
         }
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using static Killer.DataAccess.Globals;
-using Killer.DBStorage;
 using Killer.MVVM.Models;
 using Killer.MVVM.ViewModels;
 using Killer.MVVM.Views.Components.Generic;

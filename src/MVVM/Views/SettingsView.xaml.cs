@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using System.Diagnostics;
 using UIUtils;
 using Killer.MVVM.Models;
-using Killer.DBStorage;
 using static Killer.DataAccess.Globals;
-using Killer.KModule;
 
 namespace Killer.MVVM.Views
 {

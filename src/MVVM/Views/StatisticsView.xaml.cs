@@ -20,9 +20,8 @@ namespace Killer.MVVM.Views
 
 		private void Hyperlink_Click(Object sender, RoutedEventArgs e)
 		{
-			// On .NET Framework, Process.Start with a string uses the shell, so a URL opens in the
-			// default handler.
-			Process.Start(KStringDB.KStringDB.DCA_URL_NoTranslation);
+			// The shell opens the URL in the default handler.
+			Process.Start(new ProcessStartInfo(KStringDB.KStringDB.DCA_URL_NoTranslation) { UseShellExecute = true });
 		}
 
 		

@@ -1,4 +1,4 @@
-using Killer.DataAccess.OptimizationChartHelper;
+using static Killer.DataAccess.OptimizationChartHelper;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using Killer.MVVM.Models;

@@ -1,4 +1,4 @@
-using Killer.DataAccess.Globals;
+using static Killer.DataAccess.Globals;
 using Killer.MVVM.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

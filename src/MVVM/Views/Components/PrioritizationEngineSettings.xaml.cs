@@ -1,6 +1,5 @@
 using Killer.DataAccess;
 using Killer.MVVM.ViewModels;
-using Killer.MVVM.Views.Pages;
 using System.Windows;
 using System.Windows.Controls;
 using UIUtils;

@@ -18,12 +18,12 @@ namespace Killer.MVVM.Views.Components
 			// just entered.
 			Globals.VRInformation.VRModel.SSID = txtInputSSID.Text;
 			Globals.VRInformation.VRModel.Password = txtInputPW.Text;
-			Globals.VRInformation.UserToggleVRMode(isEnabled: true);
+			Globals.VRInformation.UserToggleVRMode(toenable: true);
 		}
 
 		private void btnStopVR_Click(object sender, RoutedEventArgs e)
 		{
-			Globals.VRInformation.UserToggleVRMode(isEnabled: false);
+			Globals.VRInformation.UserToggleVRMode(toenable: false);
 		}
 
 		private void UserControl_Unloaded(object sender, RoutedEventArgs e)

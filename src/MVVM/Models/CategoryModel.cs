@@ -1,7 +1,7 @@
-using Valtavex.KStringDB;
+using Killer.KStringDB;
 using System;
 
-namespace Valtavex.MVVM.Models
+namespace Killer.MVVM.Models
 {
     public class CategoryModel: IComparable
     {
@@ -13,6 +13,8 @@ namespace Valtavex.MVVM.Models
         public int Priority { get; set; }
 
         public string FriendlyName { get; set; }
+
+        public UIUtils.ServiceHelper.CategoryID categoryID { get; set; }
 
         /// <summary>
         /// The localized template's {Name}, {Hours} and {Priority} placeholders are replaced; hours

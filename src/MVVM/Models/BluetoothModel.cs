@@ -1,15 +1,17 @@
-using Valtavex.DataAccess;
-using Valtavex.KStringDB;
-using ValtavexService;
+using Killer.DataAccess;
+using Killer.KStringDB;
+using KillerService;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using UIUtils;
 
-namespace Valtavex.MVVM.Models
+namespace Killer.MVVM.Models
 {
     public partial class BluetoothModel : INotifyPropertyChanged
     {
+        private KUIHelper.BTDeviceType _device_class;
+
         /// <summary>
         /// Counter kept per device; nothing in this class reads or changes it, so its meaning is
         /// set by whoever updates the list.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Valtavex.MVVM.Models
+namespace Killer.MVVM.Models
 {
     public static class ColorsListModel
     {

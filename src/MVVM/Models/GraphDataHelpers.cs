@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-namespace Valtavex.MVVM.Models
+namespace Killer.MVVM.Models
 {
     public static class GraphDataHelpers
     {
@@ -32,7 +32,7 @@ namespace Valtavex.MVVM.Models
 
             labels = occurrences.Select(day => day.TimeBucket.ToLocalTime().Hour.ToString()).ToArray();
 
-            hours = occurrences.Select(hour => hour.NumberOfOccurrences).ToArray();
+            hours = occurrences.Select(hour => (double)hour.NumberOfOccurrences).ToArray();
 
             // Slots are generated newest first, so both arrays are reversed to run oldest to
             // newest, left to right on the chart.
@@ -62,7 +62,7 @@ namespace Valtavex.MVVM.Models
 
             labels = occurrences.Select(day => day.TimeBucket.ToLocalTime().DayOfWeek.ToString()).ToArray();
 
-            hours = occurrences.Select(hour => hour.NumberOfOccurrences).ToArray();
+            hours = occurrences.Select(hour => (double)hour.NumberOfOccurrences).ToArray();
             return (labels.Reverse().ToArray(), hours.Reverse().ToArray());
         }
 
@@ -89,7 +89,7 @@ namespace Valtavex.MVVM.Models
 
             labels = occurrences.Select(day => day.TimeBucket.ToLocalTime().Day.ToString()).ToArray();
 
-            hours = occurrences.Select(day => day.NumberOfOccurrences).ToArray();
+            hours = occurrences.Select(day => (double)day.NumberOfOccurrences).ToArray();
 
             return (labels.Reverse().ToArray(), hours.Reverse().ToArray());
         }

@@ -1,13 +1,13 @@
-using Valtavex.KStringDB;
+using Killer.KStringDB;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Markup;
 using System.Windows.Media.Animation;
 using System.Xaml;
-using ValtavexService;
+using KillerService;
 
-namespace Valtavex.MVVM.Models
+namespace Killer.MVVM.Models
 {
     /// <summary>
     /// One column in the two-interface network view; only IsConnected and colWidth raise change
