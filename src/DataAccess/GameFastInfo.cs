@@ -11,7 +11,7 @@ namespace Killer.DataAccess
     /// <summary>
     /// Summary description for GameFastInfo.
     /// </summary>
-    public class GameFastInfo
+    public class GameFastInfo : INotifyPropertyChanged
     {
         private bool _isEnabled;
         public bool IsEnabled

@@ -151,7 +151,7 @@ namespace Killer.MVVM.Views
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(KStringDB.KStringDB.DownloadCenter_NoTranslation);
+            Process.Start(new ProcessStartInfo(KStringDB.KStringDB.DownloadCenter_NoTranslation) { UseShellExecute = true });
         }
 
         private void GoToSettingsButton_Click(object sender, RoutedEventArgs e)
