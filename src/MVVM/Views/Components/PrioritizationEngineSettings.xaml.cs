@@ -15,7 +15,7 @@ namespace Killer.MVVM.Views.Components {
                 nameof(IsQuickSettingsVersion),
                 typeof(bool?),
                 typeof(PrioritizationEngineSettings),
-                new PropertyMetadata(true));
+                new PropertyMetadata(true, (d, e) => ((PrioritizationEngineSettings)d).IsQuickSettingsVersion = (bool)e.NewValue));
 
         private bool _isQuickSettings;
 
