@@ -464,7 +464,7 @@ namespace Killer.MVVM.ViewModels
             OptimizationsList = Globals.NotificationTbl.OptimizationCollection;
             OptimizationFiltersList = OptimizationChartHelper.GetOptimizationTypeFilterList();
 
-            NotificationList = new ObservableCollection<NotificationModel>();
+            NotificationList = Globals.NotificationTbl.NotificationCollection;
             NotificationInformation = Globals.NotificationTbl;
 
             // The theme handlers rebuild both charts because their paints are read from theme
