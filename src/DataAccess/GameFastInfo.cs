@@ -149,10 +149,6 @@ namespace Killer.DataAccess
         }
 
 
-        /// <summary>
-        /// The class does not declare INotifyPropertyChanged, so bindings only receive this event
-        /// if a subscriber is attached to it directly.
-        /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
 
         private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
