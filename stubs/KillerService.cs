@@ -204,12 +204,10 @@ namespace KillerService
     {
         public string MACAddress { get; }
         public int PriorityNumber { get; }
-        public NetworkInterfaceType_Type InterfaceType { get; }
 
-        public MultiInterfacePriority(int priorityNumber, NetworkInterfaceType_Type interfaceType, string macAddress)
+        public MultiInterfacePriority(int priorityNumber, string macAddress)
         {
             PriorityNumber = priorityNumber;
-            InterfaceType = interfaceType;
             MACAddress = macAddress;
         }
     }
@@ -227,7 +225,6 @@ namespace KillerService
         public string ServiceName { get; set; }
         public string Category { get; set; }
         public int Priority { get; set; }
-        public ServiceStart ServiceStart { get; set; }
         public ServiceState ServiceState { get; set; }
     }
 
@@ -239,7 +236,6 @@ namespace KillerService
             {
                 ServiceName = serviceName,
                 Category = group,
-                ServiceStart = serviceStart,
                 ServiceState = serviceState
             };
         }

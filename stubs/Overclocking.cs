@@ -92,11 +92,9 @@ namespace Overclocking.Plugin.ClientSDK.v1
         private const int NotRunningCode = -1;
 
         private static readonly Dictionary<string, int> _settings = new Dictionary<string, int>();
-        private readonly ISDKClientChannel _channel;
 
         public OverclockingApi(ISDKClientChannel channel)
         {
-            _channel = channel;
         }
 
         public static ISDKClientChannel CreateSdkChannel(ILogger logger)

@@ -1,9 +1,11 @@
 // Stand-in for the WPF chart control of LiveChartsCore.SkiaSharpView.WPF (the NuGet package of that
 // name is not served here). It holds the series and axes that the views bind and converts between
-// pixels and data over the axes' limits; it draws nothing.
+// pixels and data over the axes' limits; it draws only a transparent background, so that mouse
+// clicks on it are hit-tested.
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using System.Windows.Media;
 using LiveChartsCore.Drawing;
 using LiveChartsCore.Kernel.Sketches;
 
@@ -34,6 +36,11 @@ namespace LiveChartsCore.SkiaSharpView.WPF
         {
             get => (IEnumerable<ICartesianAxis>)GetValue(YAxesProperty);
             set => SetValue(YAxesProperty, value);
+        }
+
+        protected override void OnRender(System.Windows.Media.DrawingContext drawingContext)
+        {
+            drawingContext.DrawRectangle(Brushes.Transparent, null, new Rect(RenderSize));
         }
 
         /// <summary>The chart's core; Update() asks for a redraw, which here is a new layout pass.</summary>

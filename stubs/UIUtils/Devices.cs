@@ -1,10 +1,14 @@
 // Stand-ins for the device/service clients of the outside UIUtils assembly: KAPSHelper (the
-// access-point selection service) and AlririoLightEffect (RGB lighting). Neither service is on
-// this machine: no access points are reported, and settings are kept in memory.
+// access-point selection service) and AlririoLightEffect (RGB lighting). The access points are
+// the ones Windows reports through Windows.Devices.WiFi (none without a Wi-Fi adapter or off
+// Windows); the service's own settings are kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
+using System.Threading.Tasks;
+using Windows.Devices.WiFi;
+using Windows.Networking.Connectivity;
 
 namespace UIUtils
 {
@@ -18,11 +22,100 @@ namespace UIUtils
         public PhyType adapter_phy = PhyType.UNKNOWN;
 
         private bool _passiveMode = true;
-        private ulong _theme;
+        private List<APInfo> _aps = new List<APInfo>();
+        private Dictionary<string, (WiFiAdapter adapter, WiFiAvailableNetwork network)> _networks = new Dictionary<string, (WiFiAdapter, WiFiAvailableNetwork)>();
+        private Task _read = Task.CompletedTask;
 
+        /// <summary>
+        /// The access points of the last completed read; each call starts a new read when none is
+        /// running, so the answer may be one call late.
+        /// </summary>
         public List<APInfo> getAPs(bool includeAll)
         {
-            return new List<APInfo>();
+            if (OperatingSystem.IsWindows() && _read.IsCompleted)
+            {
+                _read = Task.Run(ReadNetworksAsync);
+            }
+            return new List<APInfo>(_aps);
+        }
+
+        private async Task ReadNetworksAsync()
+        {
+            List<APInfo> aps = new List<APInfo>();
+            Dictionary<string, (WiFiAdapter, WiFiAvailableNetwork)> networks = new Dictionary<string, (WiFiAdapter, WiFiAvailableNetwork)>();
+            try
+            {
+                HashSet<string> profiles = NetworkInformation.GetConnectionProfiles().Where(p => p.IsWlanConnectionProfile).Select(p => p.ProfileName).ToHashSet();
+                foreach (WiFiAdapter adapter in await WiFiAdapter.FindAllAdaptersAsync())
+                {
+                    ConnectionProfile connected = await adapter.NetworkAdapter.GetConnectedProfileAsync();
+                    string connectedSsid = connected?.WlanConnectionProfileDetails?.GetConnectedSsid();
+                    foreach (WiFiAvailableNetwork network in adapter.NetworkReport.AvailableNetworks.Where(n => !networks.ContainsKey(n.Bssid)))
+                    {
+                        (string band, int channel) = BandAndChannel(network.ChannelCenterFrequencyInKilohertz / 1000);
+                        aps.Add(new APInfo()
+                        {
+                            BSSID = network.Bssid,
+                            SSID = network.Ssid,
+                            band = band,
+                            channel = channel.ToString(),
+                            channelWidths = "",
+                            lq = Math.Clamp(2 * (network.NetworkRssiInDecibelMilliwatts + 100), 0, 100),
+                            highestPhy = ToPhyType(network.PhyKind),
+                            securityStr = network.SecuritySettings.NetworkAuthenticationType.ToString(),
+                            isCurrent = !string.IsNullOrEmpty(connectedSsid) && network.Ssid == connectedSsid,
+                            hasProfile = profiles.Contains(network.Ssid)
+                        });
+                        networks[network.Bssid] = (adapter, network);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                StaticLogger.logger.SendWarn("KAPSHelper - cannot read Wi-Fi networks: " + e.Message);
+            }
+            _networks = networks;
+            _aps = aps;
+        }
+
+        /// <summary>
+        /// Band ("2.4", "5" or "6") and channel number of a centre frequency in MHz.
+        /// </summary>
+        private static (string band, int channel) BandAndChannel(int mhz)
+        {
+            if (mhz < 3000)
+            {
+                return ("2.4", mhz == 2484 ? 14 : (mhz - 2407) / 5);
+            }
+            if (mhz < 5925)
+            {
+                return ("5", (mhz - 5000) / 5);
+            }
+            return ("6", (mhz - 5950) / 5);
+        }
+
+        private static PhyType ToPhyType(WiFiPhyKind kind)
+        {
+            switch (kind)
+            {
+                case WiFiPhyKind.Ofdm:
+                    return PhyType.A;
+                case WiFiPhyKind.Dsss:
+                case WiFiPhyKind.Hrdsss:
+                    return PhyType.B;
+                case WiFiPhyKind.Erp:
+                    return PhyType.G;
+                case WiFiPhyKind.HT:
+                    return PhyType.N;
+                case WiFiPhyKind.Vht:
+                    return PhyType.AC;
+                case WiFiPhyKind.HE:
+                    return PhyType.AX;
+                case (WiFiPhyKind)11: // Eht (802.11be), which the targeted SDK does not name yet
+                    return PhyType.BE;
+                default:
+                    return PhyType.UNKNOWN;
+            }
         }
 
         public void setPassiveMode(bool passive)
@@ -38,14 +131,37 @@ namespace UIUtils
             return !_passiveMode;
         }
 
+        /// <summary>
+        /// Connects through the adapter that reported the access point in the last read.
+        /// </summary>
         public void ConnectToAP(APInfo ap)
         {
-            StaticLogger.logger.SendInfo("KAPSHelper - no access-point service to connect to " + ap?.SSID);
+            if (ap == null || !_networks.TryGetValue(ap.BSSID, out var found))
+            {
+                StaticLogger.logger.SendWarn("KAPSHelper - access point not in the last scan: " + ap?.SSID);
+                return;
+            }
+            _ = ConnectAsync(found.adapter, found.network);
         }
 
+        private static async Task ConnectAsync(WiFiAdapter adapter, WiFiAvailableNetwork network)
+        {
+            try
+            {
+                WiFiConnectionResult result = await adapter.ConnectAsync(network, WiFiReconnectionKind.Automatic);
+                StaticLogger.logger.SendInfo($"KAPSHelper - connect to {network.Ssid}: {result.ConnectionStatus}");
+            }
+            catch (Exception e)
+            {
+                StaticLogger.logger.SendError($"KAPSHelper - connect to {network.Ssid} failed: {e.Message}");
+            }
+        }
+
+        /// <summary>
+        /// The service draws no UI, so the theme needs nothing here.
+        /// </summary>
         public void SetTheme(ulong theme)
         {
-            _theme = theme;
         }
 
         public bool isServiceRunning()
@@ -106,41 +222,24 @@ namespace UIUtils
     }
 
     /// <summary>
-    /// Lighting effect; without lighting hardware it only keeps its state.
+    /// Lighting effect; without lighting hardware there is nothing to drive.
     /// </summary>
     public class AlririoLightEffect : IAlririoLightEffect
     {
-        private static bool _prioritizationEnabled;
-        private static UI_BOOT_STATE _bootState = UI_BOOT_STATE.DEFAULT;
-        private SharedUIHelper _owner;
-
-        public AlririoLightEffect()
-        {
-        }
-
         public void Initialize(SharedUIHelper owner, UI_BOOT_STATE bootState)
         {
-            _owner = owner;
-            _bootState = bootState;
         }
 
         public static void PrioritizationEnabled(bool enabled)
         {
-            _prioritizationEnabled = enabled;
         }
 
         public static void UpdateBootState(UI_BOOT_STATE bootState)
         {
-            _bootState = bootState;
         }
 
         internal static void Stop(IAlririoLightEffect effect)
         {
-            if (effect is AlririoLightEffect light)
-            {
-                light._owner = null;
-            }
-            _bootState = UI_BOOT_STATE.DEFAULT;
         }
     }
 }

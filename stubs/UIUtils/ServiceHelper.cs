@@ -125,10 +125,6 @@ namespace UIUtils
         private static Dictionary<string, string> _config;
         private static readonly string _configFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Killer", "UIConfig.json");
 
-        public ServiceHelper()
-        {
-        }
-
         #region config store
 
         private static Dictionary<string, string> Config

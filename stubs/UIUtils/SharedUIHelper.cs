@@ -55,13 +55,11 @@ namespace UIUtils
 
         private readonly Dictionary<string, int> _categoryPriority = new Dictionary<string, int>();
         private readonly Dictionary<string, IProcessDomainInfo> _rules = new Dictionary<string, IProcessDomainInfo>(StringComparer.OrdinalIgnoreCase);
-        private List<IMultiInterfacePriority> _multiInterfaceMapping = new List<IMultiInterfacePriority>();
+        private List<IMultiInterfacePriority> _multiInterfaceMapping;
         private MyMultiInterfaceMode _multiInterfaceMode = MyMultiInterfaceMode.OFF;
         private bool _multiInterfaceEnabled;
         private bool _dynamicBWTesting;
         private bool _kapsServiceEnabled;
-        private bool _settingsCustomized;
-        private bool _vrHotSpotOn;
         private bool? _lastReportedServiceState;
         private long _bwLimitDown = -1;
         private long _bwLimitUp = -1;
@@ -188,7 +186,6 @@ namespace UIUtils
 
         public void UpdateSettingsCustomized(bool customized)
         {
-            _settingsCustomized = customized;
         }
 
         public bool getKAPSServiceEnabled()
@@ -423,9 +420,19 @@ namespace UIUtils
             _multiInterfaceMode = mode;
         }
 
+        /// <summary>
+        /// The mapping last set; until one is set, every priority goes to the first connected
+        /// interface (none when no interface is connected).
+        /// </summary>
         public List<IMultiInterfacePriority> getMultiInterfaceMapping()
         {
-            return new List<IMultiInterfacePriority>(_multiInterfaceMapping);
+            if (_multiInterfaceMapping != null)
+            {
+                return new List<IMultiInterfacePriority>(_multiInterfaceMapping);
+            }
+            INetworkInterfaceInfo first = getInterfaceList().FirstOrDefault(i => i.Connected);
+            return first == null ? new List<IMultiInterfacePriority>()
+                : Enumerable.Range(1, NumOfPriorities).Select(p => (IMultiInterfacePriority)new MultiInterfacePriority(p, first.MACAddress)).ToList();
         }
 
         public void setMultiInterfaceMapping(List<IMultiInterfacePriority> mapping)
@@ -435,7 +442,7 @@ namespace UIUtils
 
         public IMultiInterfacePriority CreateMultiInterfacePriority(int priority, NetworkInterfaceType_Type type, string mac)
         {
-            return new MultiInterfacePriority(priority, type, mac);
+            return new MultiInterfacePriority(priority, mac);
         }
 
         #endregion
@@ -477,12 +484,10 @@ namespace UIUtils
         public void StopVrMode()
         {
             VRModeMobileHotspot.Active = false;
-            _vrHotSpotOn = false;
         }
 
         public void SetVRHotSpotOn(bool on)
         {
-            _vrHotSpotOn = on;
         }
 
         /// <summary>

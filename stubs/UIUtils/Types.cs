@@ -40,7 +40,7 @@ namespace UIUtils
     /// <summary>
     /// The types NotificationTable can show (and the user can hide) are single bits, because the
     /// hidden types are kept as an int bit mask per access point. All other types have distinct
-    /// values from 0x1000 up.
+    /// values from 0x1000 up. Other names for a type the table shows are aliases of it.
     /// </summary>
     public enum NotificationType
     {
@@ -76,8 +76,6 @@ namespace UIUtils
         NotificationFeatureTipCleared,
         ServiceReconnected,
         ServiceDisconnected,
-        VPN_REMOVED,
-        VPN_INSTALLED,
         NETWORK_CONNECTED,
         NETWORK_DISCONNECTED,
         OS24H2_LOCATION_OFF,
@@ -87,10 +85,14 @@ namespace UIUtils
         ExcessData,
         AppLeggingNoEthFrg,
         AppLeggingNoEthBkg,
-        AnotherAPInChannel,
-        APWithDifferentSSID,
         EthLinkRateIssue,
-        SpeedTestTips
+        SpeedTestTips,
+
+        // Names the service raises for a type the table shows.
+        VPN_INSTALLED = NotificationVPNInhibited,
+        VPN_REMOVED = NotificationVPNInhibitedCleared,
+        APWithDifferentSSID = NotificationSSIDsDifferent,
+        AnotherAPInChannel = NotificationChannelToGoodness
     }
 
     public class NotificationInfo

@@ -181,7 +181,8 @@ namespace UIUtils
         /// <summary>
         /// Paired Bluetooth devices from the Bluetooth port driver's registry, keyed by the
         /// address as written there: (address, container id, name, class of device, LE class,
-        /// driver number). "Classic" gives devices with a class of device, "LE" the others.
+        /// driver number). "Classic" gives devices with a class of device, "LE" the others. A device
+        /// without a ContainerId is its own container (its address key).
         /// </summary>
         public static Dictionary<string, (ulong, string, string, string, string, int)> GetCompleteClassicDeviceInfo(string kind)
         {
@@ -213,7 +214,7 @@ namespace UIUtils
                                 continue;
                             }
                             string name = device.GetValue("Name") is byte[] nameBytes ? System.Text.Encoding.UTF8.GetString(nameBytes).TrimEnd('\0') : "";
-                            string containerId = device.GetValue("ContainerId")?.ToString() ?? "";
+                            string containerId = device.GetValue("ContainerId")?.ToString() ?? addressKey;
                             result[addressKey] = (address, containerId, name, cod?.ToString() ?? "0", "0", 0);
                         }
                     }

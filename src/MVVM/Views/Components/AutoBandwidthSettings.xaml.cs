@@ -53,7 +53,7 @@ namespace Killer.MVVM.Views.Components
 
                 // ultest and dltest go in as the current limits and come back as the measured
                 // results when ret is true.
-                var ret =  SpeedtestCustom.SpeedTest.RunWPF(Application.Current.MainWindow, bkcolor, foreColor, KUIHelper.SPEEDTESTCUSTOMURL, dotestupload: true,dotestdownload: true, ref ultest,ref dltest);
+                var ret =  SpeedtestCustom.SpeedTest.RunWPF(Application.Current.MainWindow, bkcolor, foreColor, ServiceHelper.GetConfigAttributeString("SpeedTestURL", KUIHelper.SPEEDTESTCUSTOMURL), dotestupload: true,dotestdownload: true, ref ultest,ref dltest);
               
 
                 if (ret)
