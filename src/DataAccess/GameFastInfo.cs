@@ -117,10 +117,7 @@ namespace Killer.DataAccess
             }
         }
 
-        /// <summary>
-        /// Stays null until the first service is added.
-        /// </summary>
-        public ObservableCollection<GameFastServiceModel> ServiceCollection { get; set; }
+        public ObservableCollection<GameFastServiceModel> ServiceCollection { get; set; } = new ObservableCollection<GameFastServiceModel>();
 
         /// <summary>
         /// Adds a service, or updates an existing one matched by exact service name. State,

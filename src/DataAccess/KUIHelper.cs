@@ -350,10 +350,6 @@ namespace Killer.DataAccess
             List<IProcessDomainInfo> appList = this.getProcessList(!PriorityTbl.IsShowInactiveEnabled);
             ApplicationTbl.UpdateTable(appList);
             ApplicationTbl.UpdateSortedPinnedApplications();
-            if (Globals.TrafficInformation != null)
-            {
-                Globals.TrafficInformation.UpdateApplicationLineDataModel(ApplicationTbl.SortApplicationTable());
-            }
         }
         public void UpdateAccessPointList()
         {

@@ -330,7 +330,10 @@ namespace Killer.DataAccess
         {
             UIUtils.NotificationType.NotificationOptimizationApplied,
             UIUtils.NotificationType.NotificationOptimizationReverted,
-            UIUtils.NotificationType.NotificationOptimizationActive
+            UIUtils.NotificationType.NotificationOptimizationActive,
+            UIUtils.NotificationType.LearnedNewApp,
+            UIUtils.NotificationType.LowBatteryMode,
+            UIUtils.NotificationType.ExcessData
         };
 
         public event PropertyChangedEventHandler PropertyChanged;

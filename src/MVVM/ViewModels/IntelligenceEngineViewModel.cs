@@ -485,6 +485,12 @@ namespace Killer.MVVM.ViewModels
         /// </summary>
         private void UpdateGraph()
         {
+            // The filtered list is refreshed first because the loop below reads
+            // FilteredAccessPointsList. A change raises FilteredCollChanged, which draws the graph
+            // inside this call; refreshing before the clear lets the clear below remove that
+            // drawing, so each access point is drawn once.
+            UpdateFilteredAccessPointsList();
+
             WifiSeries.Clear();
             WifiXAxes.Clear();
             WifiYAxes.Clear();
@@ -494,10 +500,6 @@ namespace Killer.MVVM.ViewModels
 
             try
             {
-                // The filtered list is refreshed first because the loop below reads
-                // FilteredAccessPointsList.
-                UpdateFilteredAccessPointsList();
-
                 // Update chart values based on band
                 string band = Globals.APTable.DictBandConfigToStr.TryGetValue(Globals.APTable.WifiAnalyzerBandConfig, out string sbVal) ? sbVal : string.Empty;
                 // The band string picks the x range and the interference list; an unknown band

@@ -34,9 +34,23 @@ namespace Killer.MVVM.Views.Components
         }
 
 
+        /// <summary>
+        /// The sliders are bound two-way, so their values also change when a row is shown or the
+        /// service reports new values; only a change the user makes on the slider (mouse or
+        /// keyboard on it) is sent as the user's rule.
+        /// </summary>
+        private static bool IsUserChange(Slider slider)
+        {
+            return slider.IsMouseCaptureWithin || slider.IsKeyboardFocusWithin;
+        }
+
         private void PrioritySlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             Slider slider = (Slider)sender;
+            if (!IsUserChange(slider))
+            {
+                return;
+            }
 
             ApplicationModel application = (ApplicationModel)slider.DataContext;
 
@@ -47,6 +61,10 @@ namespace Killer.MVVM.Views.Components
         private void UploadBWLimit_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             Slider slider = (Slider)sender;
+            if (!IsUserChange(slider))
+            {
+                return;
+            }
 
             ApplicationModel application = (ApplicationModel)slider.DataContext;
 
@@ -57,6 +75,10 @@ namespace Killer.MVVM.Views.Components
         private void DownloadBWLimit_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             Slider slider = (Slider)sender;
+            if (!IsUserChange(slider))
+            {
+                return;
+            }
 
             ApplicationModel application = (ApplicationModel)slider.DataContext;
 
