@@ -1,6 +1,9 @@
 using Killer.MVVM.ViewModels;
+using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using UIUtils;
 
@@ -31,6 +34,23 @@ namespace Killer.MVVM.Views
             {
                 ((MenuViewModel)this.DataContext).Dispose();
             }
+        }
+    }
+
+    /// <summary>
+    /// True when the menu's current view type is the view model type given as the parameter, so
+    /// the entry for the page on show is highlighted.
+    /// </summary>
+    public class CurrentViewTypeConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return Equals(value, parameter);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
         }
     }
 }

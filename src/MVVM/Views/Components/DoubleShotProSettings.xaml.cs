@@ -3,6 +3,7 @@ using Killer.MVVM.ViewModels;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using UIUtils;
 
 namespace Killer.MVVM.Views.Components
@@ -46,7 +47,7 @@ namespace Killer.MVVM.Views.Components
             {
                 // Setting IsChecked in code does not raise Click, so the Max handler does not run
                 // here.
-                ToggleDBSMax.IsChecked = false;
+                ToggleDBSMax.SetCurrentValue(ToggleButton.IsCheckedProperty, false);
                 DoubleShotInformation.SetDoubleShotMode(ServiceHelper.MyMultiInterfaceMode.mimAuto);
             }
         }
@@ -55,7 +56,7 @@ namespace Killer.MVVM.Views.Components
         {
             if (Convert.ToBoolean(ToggleDBSMax.IsChecked))
             {
-                ToggleDBSAuto.IsChecked = false;
+                ToggleDBSAuto.SetCurrentValue(ToggleButton.IsCheckedProperty, false);
                 DoubleShotInformation.SetDoubleShotMode(ServiceHelper.MyMultiInterfaceMode.mimFixed2);
             }
         }

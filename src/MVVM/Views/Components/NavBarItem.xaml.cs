@@ -99,6 +99,9 @@ namespace Killer.MVVM.Views.Components
         /// </summary>
         private void RadioButton_Checked(object sender, RoutedEventArgs e)
         {
+            // IsSelected is already set when the check follows the current view, not a click.
+            if (IsSelected) return;
+
             RequestFocusMainContent?.Invoke();
 
             if (this.Command?.CanExecute(null) == true)
