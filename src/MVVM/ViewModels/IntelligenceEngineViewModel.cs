@@ -182,6 +182,7 @@ namespace Killer.MVVM.ViewModels
             // Writing the band to the shared table raises its PropertyChanged, so
             // APTable_PropertyChanged may also redraw after this call.
             Globals.APTable.WifiAnalyzerBandConfig = band;
+            ServiceHelper.SetConfigAttribute(KUIHelper.CONFIG_WIFIANALYZERBAND, (int)band);
             Application.Current.Dispatcher.Invoke(() =>
             {
                 UpdateGraph();

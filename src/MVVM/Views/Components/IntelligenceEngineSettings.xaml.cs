@@ -2,6 +2,7 @@ using Killer.DataAccess;
 using Killer.MVVM.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
+using UIUtils;
 
 namespace Killer.MVVM.Views.Components
 {
@@ -44,6 +45,7 @@ namespace Killer.MVVM.Views.Components
         {
             // Update UI-setting
             Globals.APTable.IsWifiAnalyzer_AuthOnlyEnabled = ToggleWifiAnalyzerAuth.IsChecked ?? false;
+            ServiceHelper.SetConfigAttribute(KUIHelper.CONFIG_WIFIANALYZERAUTH, Globals.APTable.IsWifiAnalyzer_AuthOnlyEnabled);
 
             // Update filtered access point collection
             Globals.APTable.updateFilteredColl();
@@ -70,6 +72,7 @@ namespace Killer.MVVM.Views.Components
             if (RBBand24.IsChecked ?? false)
             {
                 Globals.APTable.WifiAnalyzerBandConfig = KUIHelper.BandID.BAND24;
+                ServiceHelper.SetConfigAttribute(KUIHelper.CONFIG_WIFIANALYZERBAND, (int)KUIHelper.BandID.BAND24);
                 Globals.APTable.updateFilteredColl();
             }
         }
@@ -79,6 +82,7 @@ namespace Killer.MVVM.Views.Components
             if (RBBand5.IsChecked ?? false)
             {
                 Globals.APTable.WifiAnalyzerBandConfig = KUIHelper.BandID.BAND5;
+                ServiceHelper.SetConfigAttribute(KUIHelper.CONFIG_WIFIANALYZERBAND, (int)KUIHelper.BandID.BAND5);
                 Globals.APTable.updateFilteredColl();
             }
         }
@@ -88,6 +92,7 @@ namespace Killer.MVVM.Views.Components
             if (RBBand6.IsChecked ?? false)
             {
                 Globals.APTable.WifiAnalyzerBandConfig = KUIHelper.BandID.BAND6;
+                ServiceHelper.SetConfigAttribute(KUIHelper.CONFIG_WIFIANALYZERBAND, (int)KUIHelper.BandID.BAND6);
                 Globals.APTable.updateFilteredColl();
             }
         }
