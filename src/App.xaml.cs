@@ -98,12 +98,13 @@ namespace Killer
                 }
 
                 // base.OnStartup runs only after a successful launch. If anything above throws,
-                // the error is logged and the app keeps running with no window.
+                // the error is logged and the app shuts down, which releases the mutex.
                 base.OnStartup(e);
             }
             catch (Exception ex)
             {
                 UIUtils.StaticLogger.logger.SendError("Exception occured within OnStartup - " + ex.Message);
+                Shutdown();
             }
         }
         private bool isAlreadyRunning(bool isMinimized)

@@ -153,16 +153,16 @@ namespace Killer.DataAccess
                 {
                     _latestEthLinkRateEvent = row;
                 }
-                else
+            }
+            else
+            {
+                if (row.Type == (int)AnalyticsDataAccess.IntelligterceNSEventsConstants.NS_EVENT_INTELLIGENCE_APP_LAGGING_FRG)
                 {
-                    if (row.Type == (int)AnalyticsDataAccess.IntelligterceNSEventsConstants.NS_EVENT_INTELLIGENCE_APP_LAGGING_FRG)
-                    {
-                        Globals.MainHelper.AddNotification(new UIUtils.NotificationInfo(UIUtils.NotificationType.AppLeggingNoEthFrg));
-                    }
-                    else if (row.Type == (int)AnalyticsDataAccess.IntelligterceNSEventsConstants.NS_EVENT_INTELLIGENCE_APP_LAGGING_BKG)
-                    {
-                        Globals.MainHelper.AddNotification(new UIUtils.NotificationInfo(UIUtils.NotificationType.AppLeggingNoEthBkg));
-                    }
+                    Globals.MainHelper.AddNotification(new UIUtils.NotificationInfo(UIUtils.NotificationType.AppLeggingNoEthFrg));
+                }
+                else if (row.Type == (int)AnalyticsDataAccess.IntelligterceNSEventsConstants.NS_EVENT_INTELLIGENCE_APP_LAGGING_BKG)
+                {
+                    Globals.MainHelper.AddNotification(new UIUtils.NotificationInfo(UIUtils.NotificationType.AppLeggingNoEthBkg));
                 }
             }
         }

@@ -79,7 +79,9 @@ namespace Killer.DataAccess
                         Pinned = pDomainInfo.Pinned,
                         Priority = pDomainInfo.Priority,
                         TimeFirstConnected = pDomainInfo.TimeFirstConnected,
-                        CategoryIconBrushName = KUIHelper.DictCatIDToDrawingBrushName[ServiceHelper.DictServiceStrToCatID[pDomainInfo.Category]],
+                        // A category string the service map lacks counts as Unknown; a category
+                        // without an icon gets none.
+                        CategoryIconBrushName = KUIHelper.DictCatIDToDrawingBrushName.GetValueOrDefault(ServiceHelper.DictServiceStrToCatID.GetValueOrDefault(pDomainInfo.Category, ServiceHelper.CategoryID.Unknown)),
                         ServiceType = pDomainInfo.Type,
                         TimeStampLastUpdateUp = DateTime.MinValue,
                         TimeStampLastUpdateDown = DateTime.MinValue,

@@ -44,10 +44,10 @@ namespace Killer.DataAccess
                     StaticLogger.logger.SendVerbose("BTScan - Thread starting");
                     scan_bt_devices().Wait();
                     StaticLogger.logger.SendVerbose("BTScan - Done");
-                    // The flag is cleared before the collection is updated, so a new scan can be
-                    // accepted while this update is still running.
-                    _isThreadRunning = false;
+                    // The flag is cleared after the collection is updated, so a new scan cannot
+                    // clear the device list while this update still reads it.
                     UpdateCollection();
+                    _isThreadRunning = false;
                 })
                 {
                     IsBackground = true

@@ -122,8 +122,8 @@ namespace Killer.DataAccess
         }
         /// <summary>
         /// Detaches and disposes the old channel, then builds a fresh one, but does not connect it;
-        /// callers must call ConnectAsync again. If InitChannel throws, the old disposed channel
-        /// stays in _channel and the error is only logged.
+        /// callers must call ConnectAsync again. If InitChannel throws, the error is logged and
+        /// _channel stays null, so the next ConnectAsync reports failure.
         /// </summary>
         public void ResetConnection()
         {
@@ -134,6 +134,7 @@ namespace Killer.DataAccess
                 {
                     _channel.OnDisconnect -= OnDisconnected;
                     _channel.Dispose();
+                    _channel = null;
                 }
                 InitChannel();
             }

@@ -84,8 +84,8 @@ namespace Killer.DataAccess
                     await DisplayCompatibilityIssuesAsync();
                     AutoOverclockModel.IsISOAlwaysOn = await GetAlwaysOnSettingValueAsync();
                     // The always-on tooltip appears only when the setting is on and overclocking
-                    // is currently running. IsOverclockingOn is set by the first data update,
-                    // which may not have arrived yet at this point.
+                    // is currently running. IsOverclockingOn is set by the first data update; if
+                    // that has not arrived yet, the update sets the tooltip itself.
                     AutoOverclockModel.ShowAlwaysOnToolTip = AutoOverclockModel.IsISOAlwaysOn && AutoOverclockModel.IsOverclockingOn;
                 }
                 else
@@ -133,6 +133,7 @@ namespace Killer.DataAccess
             catch (Exception e)
             {
                 UIUtils.StaticLogger.logger.SendError($"ISOHelper: Error while assigning compatibility Error message - {e}");
+                ShowUnknownErrorPopup();
             }
         }
 
@@ -162,7 +163,7 @@ namespace Killer.DataAccess
             {
                 UIUtils.StaticLogger.logger.SendError($"ISOHelper: Error while Building Error model - {e}");
                 // Rethrown so callers such as DisplayCompatibilityIssuesAsync log it through their
-                // own handler instead of showing a half-built error model.
+                // own handler and show the unknown-error popup instead of a half-built error model.
                 throw new Exception("ISOHelper: Error while building error model", e);
             }
         }
@@ -384,7 +385,10 @@ namespace Killer.DataAccess
             {
                 try
                 {
-
+                    // The first sample after a page load brings the overclocking state that the
+                    // always-on tooltip waits for.
+                    if (!AutoOverclockModel.IsPageDataReady)
+                        AutoOverclockModel.ShowAlwaysOnToolTip = AutoOverclockModel.IsISOAlwaysOn && data.IsIsoOn;
                     AutoOverclockModel.IsPageDataReady = true;
                     // The null-forgiving casts throw if the SDK sends a sample without a value;
                     // the catch below logs it and that sample is dropped while the page keeps its
@@ -407,9 +411,8 @@ namespace Killer.DataAccess
 
                     // Temperatures are clamped for display to the 0..125 range. Values outside it
                     // are pinned to the bound and the text gets a "<0" or ">125" marker so the
-                    // gauge never leaves its scale. Exactly 0 or 125 match none of the branches
-                    // and leave the text as it was.
-                    if (0 < AutoOverclockModel.PackageTemperature && AutoOverclockModel.PackageTemperature < 125)
+                    // gauge never leaves its scale.
+                    if (0 <= AutoOverclockModel.PackageTemperature && AutoOverclockModel.PackageTemperature <= 125)
                     {
                         AutoOverclockModel.PackageTemperature_Text =
                             AutoOverclockModel.PackageTemperature.ToString();
@@ -444,7 +447,9 @@ namespace Killer.DataAccess
                         // The decimal scores are truncated to int for display; 1234.9 shows as
                         // 1234.
                         AutoOverclockModel.Score = (int)_lastBenchmarkValue;
-                        AutoOverclockModel.LastBenchmarkScore = (int)_secondLastBenchmarkValue;
+                        // A second-last score of -1 means only one benchmark has run, so the score
+                        // is compared with 0, as right after that first run.
+                        AutoOverclockModel.LastBenchmarkScore = (_secondLastBenchmarkValue == decimal.MinusOne) ? 0 : (int)_secondLastBenchmarkValue;
                         AutoOverclockModel.MarkDifference = AutoOverclockModel.Score - AutoOverclockModel.LastBenchmarkScore;
                     }
                 }
@@ -483,7 +488,7 @@ namespace Killer.DataAccess
                     result = await _client!.TurnOffOverclockingAsync();
 
                 // Cleared as soon as the service replies, before the result is checked, so the
-                // button is enabled again on every non-exception path.
+                // button is enabled again on every path; the catch below clears it on a failure.
                 AutoOverclockModel.IsToggleAutoOCInProgress = false;
 
                 // IsInitSuccess reports whether the service could initialize at all;
@@ -534,6 +539,7 @@ namespace Killer.DataAccess
             catch (Exception e)
             {
                 UIUtils.StaticLogger.logger.SendError($"ISOHelper: Turn {isOnOff} ISO failed - {e}");
+                AutoOverclockModel.IsToggleAutoOCInProgress = false;
                 ShowAutoOCButtonErrorMessage();
                 AutoOverclockModel.IsOverclockingOn = !IsToEnable;
             }
@@ -554,7 +560,7 @@ namespace Killer.DataAccess
                 
                 // Marked in progress before subscribing, so that live-data updates stop
                 // overwriting the score fields from now on. Either the result or the failure
-                // callback clears the flag on the UI thread.
+                // callback clears the flag on the UI thread, or the catch below if subscribing fails.
                 await _client!.RegisterBenchmarkingEventAsync((OCBenchmarkData data) => { UpdatBenchmarkDataAsync(data); },
                 (reason, code) =>
                 {
@@ -564,6 +570,7 @@ namespace Killer.DataAccess
             catch (Exception e)
             {
                 UIUtils.StaticLogger.logger.SendError($"ISOHelper: Error while trying to fetch benchmark data - {e}");
+                AutoOverclockModel.IsBenchmarkInProgress = false;
             }
         }
 

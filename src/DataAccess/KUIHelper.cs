@@ -776,11 +776,12 @@ namespace Killer.DataAccess
                             if (correctiface != null)
                             {
                                 // An interface that appears in the saved mapping but is not
-                                // connected is added without horizIndex or colWidth. Its
-                                // horizIndex therefore keeps the type's default value, and that
-                                // value drives the ifaceIndexNSelected flags below.
+                                // connected is added without colWidth, after the shown columns.
+                                // Its horizIndex is that position, so none of the
+                                // ifaceIndexNSelected flags below picks a shown column for it.
                                 interfaceDataModel = new()
                                 {
+                                    horizIndex = Globals.DoubleShotInformation.DblShotInterfaces.Count,
                                     MacAddr = prio.MACAddress,
                                     ColumnName = GetFriendlyIfaceTypeName(correctiface.NetworkInterfaceType.InterfaceType)
                                 };

@@ -385,6 +385,12 @@ namespace Killer.DataAccess
                         }
                     }
                 }
+
+                // Lines past the pinned count belong to applications that were unpinned.
+                while (Top5PinnedBandwidthDiffDownOverTime.Count > pinnedApplications.Count)
+                    Top5PinnedBandwidthDiffDownOverTime.RemoveAt(Top5PinnedBandwidthDiffDownOverTime.Count - 1);
+                while (Top5PinnedBandwidthDiffUpOverTime.Count > pinnedApplications.Count)
+                    Top5PinnedBandwidthDiffUpOverTime.RemoveAt(Top5PinnedBandwidthDiffUpOverTime.Count - 1);
             }
 
             // Reassigning the same instances fires PropertyChanged for each top-five property so

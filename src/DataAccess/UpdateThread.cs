@@ -54,9 +54,9 @@ namespace Killer.DataAccess
                     {
                         if (!IsBareMinimumPreReqs())
                         {
-                            // Returning here leaves _threadRunning true, so later StartThread
-                            // calls do nothing.
-                            return;
+                            // Leaving the loop clears _threadRunning, so a later StartThread
+                            // starts the updates again.
+                            break;
                         }
 
                         mainWindow.Dispatcher.Invoke(() =>

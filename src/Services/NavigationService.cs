@@ -29,6 +29,7 @@ namespace Killer.Services
             set
             {
                 _title = value;
+                OnPropertyChanged();
             }
         }
         public ViewModel CurrentView

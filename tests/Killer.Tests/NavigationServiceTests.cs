@@ -29,6 +29,8 @@ namespace Killer.Tests
         public void EachVisitGetsALiveViewModelAndTheOneLeftIsDisposed()
         {
             var navigation = Create();
+            var changed = new List<string>();
+            navigation.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
 
             navigation.NavigateTo<PageViewModel>("Dashboard");
             navigation.NavigateTo<PageViewModel>("Dashboard");
@@ -38,6 +40,7 @@ namespace Killer.Tests
             Assert.False(_created[1].Disposed);
             Assert.Same(_created[1], navigation.CurrentView);
             Assert.Equal("Dashboard", navigation.Title);
+            Assert.Contains(nameof(NavigationService.Title), changed);
         }
 
         [Fact]
