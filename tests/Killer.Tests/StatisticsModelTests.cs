@@ -35,5 +35,32 @@ namespace Killer.Tests
             Assert.Equal(7, labels.Length);
             Assert.Equal(new double[] { 0, 0, 0, 2, 0, 0, 4 }, counts);
         }
+
+        [Fact]
+        public void ClearedAccessPointAveragesOnlyNewWifiScores()
+        {
+            var ap = new StatisticsAccessPoint("Home", "00-11-22-33-44-55", 60, 100, 80, NetworkInterface_ConnectionType.WIFI);
+            ap.Clear();
+            ap.Add(60, 100, 60, NetworkInterface_ConnectionType.WIFI);
+
+            Assert.Equal(60, ap.AvgWifiScore);
+        }
+
+        [Fact]
+        public void MonthSlotTakesOnlyItsOwnDatesCount()
+        {
+            var model = new OptimizationsModel
+            {
+                LastMonth = new List<NotificationOccurrencesPerTime>
+                {
+                    new NotificationOccurrencesPerTime { TimeBucket = new DateTime(2000, 1, DateTime.UtcNow.Day), NumberOfOccurrences = 7 },
+                    new NotificationOccurrencesPerTime { TimeBucket = DateTime.UtcNow.Date, NumberOfOccurrences = 4 },
+                }
+            };
+
+            var (labels, counts) = GraphDataHelpers.GetLast30Days(model);
+
+            Assert.Equal(4, counts[29]);
+        }
     }
 }

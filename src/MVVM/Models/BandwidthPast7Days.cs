@@ -45,7 +45,7 @@ namespace Killer.MVVM.Models
             int start_index = -1;
             // Index of the start day counted back from today, e.g. a record starting two days ago
             // gives 2; future dates give negatives and are ignored below.
-            start_index = DateTime.Today.ToUniversalTime().Subtract(TimeStart.Date.ToUniversalTime()).Days;
+            start_index = DateTime.Today.Subtract(TimeStart.Date).Days;
 
             // Multi-day records are split only when the end day is within the last 7 days;
             // single-day records and older multi-day records use the start bucket only.

@@ -359,10 +359,10 @@ namespace Killer.MVVM.Models
 
             // For non-earbud devices showing no per-side status, a missing overall battery is
             // filled from the right side, else the left. The side value gets a "%" appended and is
-            // then cleared, so it shows only once.
+            // then cleared, so it shows only once. A disconnected device keeps its "-".
             if (_device_class != KUIHelper.BTDeviceType.EARBUDS && !ShowLeftStatus && !ShowRightStatus)
             {
-                if (string.IsNullOrEmpty(BatteryPercentage) || BatteryPercentage == "-")
+                if (IsConnected && (string.IsNullOrEmpty(BatteryPercentage) || BatteryPercentage == "-"))
                 {
                     if (!string.IsNullOrEmpty(BatteryRight))
                     {

@@ -7,8 +7,8 @@ namespace Killer.MVVM.Models
     {
         /// <summary>
         /// Builds 24 hourly slots ending at the current UTC hour, oldest first after the reverse.
-        /// Buckets are matched by hour of day only, so an entry from the same hour on another day
-        /// also matches. Labels are local hours, for example "14".
+        /// Buckets are matched by date and hour, so an entry from the same hour on another day
+        /// does not match. Labels are local hours, for example "14".
         /// </summary>
         public static (string[] labels, double[] hours) GetLast24Hours(OptimizationsModel model)
         {
@@ -18,7 +18,7 @@ namespace Killer.MVVM.Models
             // slots.
             var occurrences = Enumerable.Range(0, 24).Select(offset => DateTime.UtcNow.AddHours(-offset)).ToList().Select(date =>
             {
-                var hour = model.LastDay.FirstOrDefault(obj => obj.TimeBucket.Hour == date.Hour);
+                var hour = model.LastDay.FirstOrDefault(obj => obj.TimeBucket.Date == date.Date && obj.TimeBucket.Hour == date.Hour);
                 if (hour == null)
                 {
                     hour = new NotificationOccurrencesPerTime
@@ -60,7 +60,7 @@ namespace Killer.MVVM.Models
                 return hour;
             }).ToArray();
 
-            labels = occurrences.Select(day => day.TimeBucket.ToLocalTime().DayOfWeek.ToString()).ToArray();
+            labels = occurrences.Select(day => day.TimeBucket.DayOfWeek.ToString()).ToArray();
 
             hours = occurrences.Select(hour => (double)hour.NumberOfOccurrences).ToArray();
             return (labels.Reverse().ToArray(), hours.Reverse().ToArray());
@@ -73,9 +73,9 @@ namespace Killer.MVVM.Models
             var hours = new double[30];
             var occurrences = Enumerable.Range(0, 30).Select(offset => DateTime.UtcNow.AddDays(-offset).Date).ToList().Select(date =>
             {
-                // A 30-day window can span two months that share a day number, such as the 5th of
-                // each, so FirstOrDefault may pick the wrong month's bucket.
-                var hour = model.LastMonth.FirstOrDefault(obj => obj.TimeBucket.Day == date.Day);
+                // Matched by whole date, since a 30-day window can span two months that share a
+                // day number, such as the 5th of each.
+                var hour = model.LastMonth.FirstOrDefault(obj => obj.TimeBucket.Date == date);
                 if (hour == null)
                 {
                     hour = new NotificationOccurrencesPerTime
@@ -87,7 +87,7 @@ namespace Killer.MVVM.Models
                 return hour;
             }).ToArray();
 
-            labels = occurrences.Select(day => day.TimeBucket.ToLocalTime().Day.ToString()).ToArray();
+            labels = occurrences.Select(day => day.TimeBucket.Day.ToString()).ToArray();
 
             hours = occurrences.Select(day => (double)day.NumberOfOccurrences).ToArray();
 

@@ -33,9 +33,9 @@ namespace Killer.MVVM.Models
 
         public double AvgWifiScore
         {
-            // Integer division of long values before conversion to double, so the average loses
-            // its fraction, e.g. 170 over 2 connections gives 85.0 not 85.5.
-            get { if (ConnectionsWifi > 0) { return WifiScoreRunning / ConnectionsWifi; } else { return 0.0; } }
+            // Divided as double, so the average keeps its fraction, e.g. 170 over 2 connections
+            // gives 85.5.
+            get { if (ConnectionsWifi > 0) { return (double)WifiScoreRunning / ConnectionsWifi; } else { return 0.0; } }
         }
         public long WifiScoreRunning { get; set; }
 
@@ -70,8 +70,7 @@ namespace Killer.MVVM.Models
         }
 
         /// <summary>
-        /// WifiScoreRunning is left as is, so after Clear AvgWifiScore reads 0 until the next Wi-Fi
-        /// connection, then uses the old running sum.
+        /// After Clear AvgWifiScore reads 0 until the next Wi-Fi connection.
         /// </summary>
         public void Clear()
         {
@@ -79,6 +78,7 @@ namespace Killer.MVVM.Models
             TimeSpanTotal = TimeSpan.Zero;
             ConnectionsTotal = 0;
             ConnectionsWifi = 0;
+            WifiScoreRunning = 0;
         }
 
         /// <summary>

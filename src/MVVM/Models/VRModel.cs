@@ -5,10 +5,9 @@ using System.Windows.Media.Imaging;
 namespace Killer.MVVM.Models
 {
     /// <summary>
-    /// Bindable state of the VR hotspot. PropertyChanged is raised, but the class does not declare
-    /// INotifyPropertyChanged, so bindings will not subscribe to it.
+    /// Bindable state of the VR hotspot.
     /// </summary>
-    public class VRModel
+    public class VRModel : INotifyPropertyChanged
     {
         private bool _VRModeOn;
         public bool VRModeOn

@@ -41,11 +41,15 @@ namespace Killer.MVVM.ViewModels
             }
         }
 
-        /// <summary>
-        /// Has no change notification, so a new XAxes set after the first binding reaches the chart
-        /// only when a bound property also changes.
-        /// </summary>
-        public List<Axis> XAxes { get; set; }
+        public List<Axis> XAxes
+        {
+            get => _xAxes;
+            set
+            {
+                _xAxes = value;
+                OnPropertyChanged(nameof(XAxes));
+            }
+        }
 
         public AutoOverclockModel OCInfo { get; set; }
         public AutoOverclockErrorModel OCErrorInfo { get; set; }
@@ -58,6 +62,7 @@ namespace Killer.MVVM.ViewModels
 
         private ISeries[] _series;
         private List<Axis> _yAxes;
+        private List<Axis> _xAxes;
         #endregion Graph
 
 

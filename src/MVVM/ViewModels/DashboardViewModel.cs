@@ -381,6 +381,7 @@ namespace Killer.MVVM.ViewModels
             // The legend paint is taken from the current theme resource on each load, so a theme
             // change picks up the new text color.
             LegendColor = new SolidColorPaint(ColorToSKColorConverter.GetSKColor("TextCharts"));
+            OnPropertyChanged(nameof(LegendColor));
             NetworkTrafficChartSeries = new ObservableCollection<ISeries>(networkTraficChartSeries);
             NetworkTrafficChartXAxes = new List<Axis>(networkTrafficChartXAxes);
             NetworkTrafficChartYAxes = new List<Axis>(networkTrafficChartYAxes);

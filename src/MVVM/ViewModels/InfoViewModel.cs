@@ -146,9 +146,8 @@ namespace Killer.MVVM.ViewModels
                     }
                     catch (Exception ex)
                     {
-                        // If the lookup throws, networkinfoStr keeps the value from the previous
-                        // interface in the loop (NotAvailable for the first one), and that stale
-                        // text is written to this row.
+                        // If the lookup throws, this row's connection text becomes NotAvailable.
+                        networkinfoStr = KStringDB.KStringDB.NotAvailable;
                         StaticLogger.logger.SendError($"Exception in getting networkname for interface - {ex.Message}");
                     }
                     // Rows are matched to interfaces by MAC address, so an adapter that is renamed

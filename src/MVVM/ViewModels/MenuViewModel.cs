@@ -233,12 +233,12 @@ namespace Killer.MVVM.ViewModels
         }
 
         /// <summary>
-        /// Nothing is released here, so the CurrentViewChange subscription on the navigation
-        /// service stays attached.
+        /// Detaches the CurrentViewChange subscription, since the navigation service may outlive
+        /// this view model.
         /// </summary>
         public override void Dispose()
         {
-
+            NavigationService.CurrentViewChange -= NavigationService_CurrentViewChange;
         }
     }
 }

@@ -304,6 +304,7 @@ namespace Killer.MVVM.ViewModels
             // active at that moment.
             var legendColor = ColorToSKColorConverter.GetSKColor("TextCharts");
             LegendColor = new SolidColorPaint(legendColor);
+            OnPropertyChanged(nameof(LegendColor));
 
             // Delegate all chart processing logic to DataAccess helper
             var (series, xAxes, yAxes) = NetworkTrafficChartHelper.LoadTrafficChartWithFilters(SelectedFilterByDuration, SelectedFilterByApps,

@@ -416,6 +416,7 @@ namespace Killer.MVVM.ViewModels
 
             IsGameFastEnabled = GameFastInformation.IsEnabled;
             IsDoubleShotEnabled = DoubleShotInformation.IsDoubleShotEnabled;
+            IsMoreThanOneConnected = DoubleShotInformation.IsMoreThanOneConnected;
             // Auto and Max are derived from the same Mode value. Both can be false for any other
             // mode, but they are never true together.
             IsDoubleShotAutoEnabled = (DoubleShotInformation.Mode == ServiceHelper.MyMultiInterfaceMode.Auto);
@@ -503,8 +504,7 @@ namespace Killer.MVVM.ViewModels
                 IsDoubleShotMaxEnabled = DoubleShotInformation.Mode == ServiceHelper.MyMultiInterfaceMode.Max;
             }
 
-            // IsMoreThanOneConnected is updated only from events. InitValues never reads it, so it
-            // stays false until DoubleShotInformation reports a change.
+            // IsMoreThanOneConnected is read in InitValues and then follows these events.
             if (e.PropertyName == "IsMoreThanOneConnected")
             {
                 IsMoreThanOneConnected = DoubleShotInformation.IsMoreThanOneConnected;

@@ -130,6 +130,7 @@ namespace Killer.MVVM.ViewModels
             CategoriesList = Globals.CategoryTbl.CategoryCollection;
             StatisticsAppDataList = Globals.StatisticsInfo.StatisticsAppDataList;
             NetworksList = Globals.StatisticsInfo.StatisticsAPList;
+            DCAConsent = Globals.StatisticsInfo.DCAConsent;
 
             StatisticsFiltersList = new ObservableCollection<KeyValuePair<StatisticCategoryFilterType, string>>(FilterCategoryLabels);
             // Assigning through the property already runs updateLists, so the constructor's later
