@@ -29,23 +29,28 @@ namespace Killer.MVVM.Views
         /// </summary>
         private void AutoOverclockingView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            // The old view model's OCInfo is shared, so the handler is taken off it first.
+            if (e.OldValue is AutoOverclockingViewModel oldContext)
+                oldContext.OCInfo.PropertyChanged -= OCInfo_PropertyChanged;
             if (DataContext is null)
                 return;
 
             AutoOverclockingViewModel dataContext = DataContext as AutoOverclockingViewModel;
             if (dataContext != null)
             {
-                dataContext.OCInfo.PropertyChanged += (d, args) =>
-                {
-                    // Only these two properties affect the background choice.
-                    if (args.PropertyName.Equals("MarkDifference") || args.PropertyName.Equals("LastBenchmarkScore"))
-                        AdjustBenchmarkPanelBackground();
-                };
+                dataContext.OCInfo.PropertyChanged += OCInfo_PropertyChanged;
             }
 
             // Runs immediately so the panel matches current values. For a DataContext of any other
             // type, the default background is used.
             AdjustBenchmarkPanelBackground();
+        }
+
+        private void OCInfo_PropertyChanged(object d, System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            // Only these two properties affect the background choice.
+            if (args.PropertyName.Equals("MarkDifference") || args.PropertyName.Equals("LastBenchmarkScore"))
+                AdjustBenchmarkPanelBackground();
         }
 
         /// <summary>

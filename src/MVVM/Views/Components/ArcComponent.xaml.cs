@@ -15,9 +15,9 @@ namespace Killer.MVVM.Views.Components
         /// Bindings and styles write these through SetValue directly, so the CLR setters below run
         /// only when code sets the wrapper.
         /// </summary>
-        public static readonly DependencyProperty ArcValueProperty = DependencyProperty.Register("ArcValue", typeof(float), typeof(ArcComponent), new PropertyMetadata(null));
+        public static readonly DependencyProperty ArcValueProperty = DependencyProperty.Register("ArcValue", typeof(float), typeof(ArcComponent), new PropertyMetadata(0f));
 
-        public static readonly DependencyProperty ArcMaxProperty = DependencyProperty.Register("ArcMax", typeof(float), typeof(ArcComponent), new PropertyMetadata(null));
+        public static readonly DependencyProperty ArcMaxProperty = DependencyProperty.Register("ArcMax", typeof(float), typeof(ArcComponent), new PropertyMetadata(0f));
         public static readonly DependencyProperty LabelTextProperty = DependencyProperty.Register("LabelText", typeof(string), typeof(ArcComponent), new PropertyMetadata(null));
         public static readonly DependencyProperty IconBrushNameProperty = DependencyProperty.Register("IconBrushName", typeof(string), typeof(ArcComponent), new PropertyMetadata(null));
 
@@ -78,9 +78,9 @@ namespace Killer.MVVM.Views.Components
             double progress = (double)values[0];
             ProgressBar bar = values[1] as ProgressBar;
 
-            // Minimum is not subtracted from progress, so a range of 20 to 120 with progress 50
-            // also gives about 89.9995.
-            return 179.999 * (progress / (bar.Maximum - bar.Minimum));
+            // Minimum is subtracted from progress, so a range of 20 to 120 with progress 70 also
+            // gives about 89.9995.
+            return 179.999 * ((progress - bar.Minimum) / (bar.Maximum - bar.Minimum));
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

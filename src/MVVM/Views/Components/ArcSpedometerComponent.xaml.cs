@@ -17,7 +17,7 @@ namespace Killer.MVVM.Views.Components
         /// </summary>
         public static readonly DependencyProperty ArcValueProperty = DependencyProperty.Register("ArcValue",typeof(double),typeof(ArcSpedometerComponent), new PropertyMetadata(0.0,new PropertyChangedCallback(OnValueChanged)));
         
-        public static readonly DependencyProperty ArcMaxProperty = DependencyProperty.Register("ArcMax", typeof(double), typeof(ArcSpedometerComponent), new PropertyMetadata(null));
+        public static readonly DependencyProperty ArcMaxProperty = DependencyProperty.Register("ArcMax", typeof(double), typeof(ArcSpedometerComponent), new PropertyMetadata(0.0));
 
 
 
@@ -72,7 +72,7 @@ namespace Killer.MVVM.Views.Components
             double angle = (ArcValue/ArcMax) * 180;
 
             // Calculate the start and end points of the arcs
-            double angleInRadians = (angle-90) * Math.PI / 180.0;
+            double angleInRadians = (angle-180) * Math.PI / 180.0;
             // The background arc runs between the two ends of the horizontal diameter through the
             // centre.
             Point point1 = new Point(ActualWidth / 2 - radius, ActualHeight / 2);
@@ -84,14 +84,14 @@ namespace Killer.MVVM.Views.Components
             BackgroundArcSegment.Size = new Size(radius, radius);
             BackgroundArcSegment.IsLargeArc = true;
 
-            // The angle is shifted by -90 degrees before the trig, so an angle of 90 gives 0
-            // radians and a point at centre plus (radius, 0). ArcMax must be nonzero or the angle
-            // becomes infinite or NaN.
+            // The angle is shifted by -180 degrees before the trig, so an angle of 0 gives the left
+            // end, 90 the top and 180 the right end of the background arc. ArcMax must be nonzero
+            // or the angle becomes infinite or NaN.
             Point progressPoint = new Point(ActualWidth / 2 + radius * Math.Cos(angleInRadians), ActualHeight / 2 + radius * Math.Sin(angleInRadians));
             ProgressArcPathFigure.StartPoint = point1;
             ProgressArc.Point = progressPoint;
             ProgressArc.Size = new Size(radius, radius);
-            ProgressArc.IsLargeArc = angle > 90; // Display the progress arc as a large arc if the angle is greater than 90 degrees
+            ProgressArc.IsLargeArc = angle > 180; // Display the progress arc as a large arc if the angle is greater than 180 degrees
 
             //Needle position
             ProgressNeedle.X1 = ActualWidth / 2;

@@ -29,7 +29,7 @@ namespace Killer.MVVM.Views.Components
            DependencyProperty.Register("CircleValue", typeof(double), typeof(CircularSpedometerComponent), new PropertyMetadata(0.0, OnCircleValueChanged));
 
         public static readonly DependencyProperty CircleMaxProperty =
-           DependencyProperty.Register("CircleMax", typeof(float), typeof(CircularSpedometerComponent), new PropertyMetadata(null));
+           DependencyProperty.Register("CircleMax", typeof(float), typeof(CircularSpedometerComponent), new PropertyMetadata(0f));
 
         public double CircleValue
         {
@@ -87,8 +87,8 @@ namespace Killer.MVVM.Views.Components
             double percent = CircleValue;
             double progress = percent / 100.0;
             // For example, 75 gives 0.75, which gives 270 degrees, measured clockwise from twelve
-            // o'clock.
-            double angle = progress * 360;
+            // o'clock. A full turn stops at 359.999 so the start and end points stay apart.
+            double angle = Math.Min(progress * 360, 359.999);
 
             // Convert the angle to radians
             double radians = angle * (Math.PI / 180.0);
@@ -134,8 +134,8 @@ namespace Killer.MVVM.Views.Components
             // values[1] must be the ProgressBar, because its Maximum and Minimum are read
             // directly.
             ProgressBar progressBar = values[1] as ProgressBar;
-            Console.Out.WriteLine("Circle Returns:" + (359.999 * (progress / (progressBar.Maximum - progressBar.Minimum))).ToString());
-            return 359.999 * (progress / (progressBar.Maximum - progressBar.Minimum));
+            Console.Out.WriteLine("Circle Returns:" + (359.999 * ((progress - progressBar.Minimum) / (progressBar.Maximum - progressBar.Minimum))).ToString());
+            return 359.999 * ((progress - progressBar.Minimum) / (progressBar.Maximum - progressBar.Minimum));
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)

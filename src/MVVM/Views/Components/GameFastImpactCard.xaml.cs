@@ -11,13 +11,14 @@ namespace Killer.MVVM.Views.Components
     public partial class GameFastImpactCard : UserControl
     {
         /// <summary>
-        /// The card sets its own view model, replacing any inherited DataContext, and disposes it
-        /// in Unloaded.
+        /// The card sets its own view model, replacing any inherited DataContext, disposes it
+        /// in Unloaded and makes a new one when it loads again.
         /// </summary>
         public GameFastImpactCard()
         {
             InitializeComponent();
             DataContext = new PrioritizationEngineViewModel();
+            Loaded += UserControl_Loaded;
         }
 
         private void GamefastToggle_Click(object sender, RoutedEventArgs e)
@@ -31,7 +32,13 @@ namespace Killer.MVVM.Views.Components
             if (this.DataContext != null && this.DataContext.GetType() == typeof(PrioritizationEngineViewModel))
             {
                 (this.DataContext as PrioritizationEngineViewModel).Dispose();
+                this.DataContext = null;
             }
+        }
+
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            this.DataContext ??= new PrioritizationEngineViewModel();
         }
     }
 }

@@ -168,9 +168,9 @@ namespace Killer.MVVM.Views.Components
 
             if (_draggedItem != null)
             {
-                // The adorner is created on the first DragOver of a drag, on the item then under
-                // the pointer, and is removed after DoDragDrop returns.
-                if (_dragAdorner == null)
+                // The adorner is created on the first DragOver of a drag that is over an item, on
+                // that item, and is removed after DoDragDrop returns.
+                if (_dragAdorner == null && targetItem != null)
                 {
                     CreateAdorner(targetItem);
                 }

@@ -30,7 +30,8 @@ namespace Killer.MVVM.Views.Components {
         public bool IsQuickSettingsVersion {
             get => (bool)GetValue(IsQuickSettingsVersionProperty);
             set {
-                SetValue(IsQuickSettingsVersionProperty, value);
+                // Skipped when the change callback calls here, so a binding is not replaced.
+                if (IsQuickSettingsVersion != value) SetValue(IsQuickSettingsVersionProperty, value);
                 _isQuickSettings = value;
                 // The quick-settings variant hides the automatic bandwidth and priority list
                 // grids, and the full page shows them.

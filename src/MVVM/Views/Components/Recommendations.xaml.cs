@@ -31,11 +31,11 @@ namespace Killer.MVVM.Views.Components
             UIUtils.StaticLogger.logger.SendVerbose("actionbutton clicked");
             object button = (sender as Button).Tag;
             // The exact type is checked, so any other kind of Tag is ignored.
-            if(button.GetType() == typeof(UIUtils.NotificationInfo)) {
+            if(button?.GetType() == typeof(UIUtils.NotificationInfo)) {
                 NotificationInfo n = (NotificationInfo)button;
                 Globals.NotificationTbl.ActionClicked(n);
             }
-            UIUtils.StaticLogger.logger.SendVerbose("actionbutton " + ((sender as Button).Tag as NotificationInfo).apinfo.SSID);
+            UIUtils.StaticLogger.logger.SendVerbose("actionbutton " + ((sender as Button).Tag as NotificationInfo)?.apinfo?.SSID);
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace Killer.MVVM.Views.Components
         private void TrashButton_Click(object sender, RoutedEventArgs e) {
             UIUtils.StaticLogger.logger.SendVerbose("trashbutton clicked");
             object button = (sender as Button).Tag;
-            if (button.GetType() == typeof(UIUtils.NotificationInfo)) {
+            if (button?.GetType() == typeof(UIUtils.NotificationInfo)) {
                 NotificationInfo n = (NotificationInfo)button;
                 Globals.NotificationTbl.HideClicked(n);
             }

@@ -13,9 +13,19 @@ namespace Killer.MVVM.Views.Components.Generic
 
 		public static readonly DependencyProperty TextToShowProperty = DependencyProperty.Register("TextToShow", typeof(string), typeof(ToggleWithText), new PropertyMetadata(null));
 
-		public static readonly DependencyProperty IsToggleCheckedProperty = DependencyProperty.Register("IsToggleChecked", typeof(bool), typeof(ToggleWithText), new PropertyMetadata(null));
+		public static readonly DependencyProperty IsToggleCheckedProperty = DependencyProperty.Register("IsToggleChecked", typeof(bool), typeof(ToggleWithText), new PropertyMetadata(false));
 
-		public string TextToShow { get; set; }
+		public string TextToShow
+		{
+			get
+			{
+				return (string)GetValue(TextToShowProperty);
+			}
+			set
+			{
+				SetValue(TextToShowProperty, value);
+			}
+		}
 
 		public bool IsToggleChecked
 		{
