@@ -176,6 +176,8 @@ namespace Killer.MVVM.Views
             if(DataContext != null && DataContext.GetType() == typeof(AutoOverclockingViewModel))
             {
                 (DataContext as AutoOverclockingViewModel).Dispose();
+                // OCInfo outlives the page, so the view's own handler comes off it as well.
+                (DataContext as AutoOverclockingViewModel).OCInfo.PropertyChanged -= OCInfo_PropertyChanged;
             }
         }
     }
