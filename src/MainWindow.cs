@@ -144,8 +144,8 @@ namespace Killer
             MainHelper.UIThemeAutoChanged += MainHelper_UIThemeAutoChanged;
             // A stored value outside the three handled themes is logged in SetActiveUITheme, and
             // no theme is applied.
-            int IM = MainHelper.GetUISkinConfigAttribute(2);
-            SetActiveUITheme((UIUtils.SharedUIHelper.UIColorTheme)IM);
+            int savedTheme = MainHelper.GetUISkinConfigAttribute((int)ServiceHelper.UISkinConfigAttribute.UIColorMode);
+            SetActiveUITheme((UIUtils.SharedUIHelper.UIColorTheme)savedTheme);
 
             AllSettingsComponent.IntelligenceEngineSettingsComponent.RBBand24.IsChecked = true;
  
@@ -219,8 +219,8 @@ namespace Killer
             }
             else
             {
-                int IM = MainHelper.GetUISkinConfigAttribute(2);
-                SetActiveUITheme((UIUtils.SharedUIHelper.UIColorTheme)IM);
+                int savedTheme = MainHelper.GetUISkinConfigAttribute((int)ServiceHelper.UISkinConfigAttribute.UIColorMode);
+                SetActiveUITheme((UIUtils.SharedUIHelper.UIColorTheme)savedTheme);
             }
         }
 
@@ -242,7 +242,7 @@ namespace Killer
         /// </summary>
         private void RBThemeMidnight_Checked(object sender, RoutedEventArgs e)
         {
-            MainHelper.SetUISkinConfigAttribute(2);
+            MainHelper.SetUISkinConfigAttribute((int)UIUtils.SharedUIHelper.UIColorTheme.Midnight);
 
             int osIndex = UIUtils.SharedUIHelper.CheckWindowsUIMode(UIUtils.SharedUIHelper.UIColorTheme.Dark);
 
@@ -252,14 +252,14 @@ namespace Killer
         private void RBThemeLight_Checked(object sender, RoutedEventArgs e)
         {
             // Save light theme setting and change theme
-            MainHelper.SetUISkinConfigAttribute(1);
+            MainHelper.SetUISkinConfigAttribute((int)UIUtils.SharedUIHelper.UIColorTheme.Light);
 
             ChangeTheme(1);
         }
 
         private void RBThemeDark_Checked(object sender, RoutedEventArgs e)
         {
-            MainHelper.SetUISkinConfigAttribute(0);
+            MainHelper.SetUISkinConfigAttribute((int)UIUtils.SharedUIHelper.UIColorTheme.Dark);
             ChangeTheme(0);
         }
 

@@ -195,7 +195,7 @@ namespace Killer.DataAccess
         private void SystemEvents_UserPreferenceChanged(object sender, UserPreferenceChangedEventArgs e)
         {
             // The light/dark mode is a General preference; only Midnight follows it.
-            if (e.Category == UserPreferenceCategory.General && GetUISkinConfigAttribute(2) == (int)UIColorTheme.Midnight)
+            if (e.Category == UserPreferenceCategory.General && GetUISkinConfigAttribute((int)UISkinConfigAttribute.UIColorMode) == (int)UIColorTheme.Midnight)
             {
                 UIThemeAutoChanged?.Invoke();
             }
@@ -597,7 +597,7 @@ namespace Killer.DataAccess
             bIsSuccess = bIsSuccess && SetConfigAttribute(CONFIG_VRMODEENABLED, false);
             // Each config write runs only if all the earlier writes succeeded. The service and
             // mode resets below run in every case.
-            bIsSuccess = bIsSuccess && SetUISkinConfigAttribute(2);
+            bIsSuccess = bIsSuccess && SetUISkinConfigAttribute((int)UIColorTheme.Midnight);
             ResetServiceData();
             Globals.VRInformation.UserToggleVRMode(false);
             Globals.DoubleShotInformation.SetDoubleShotMode(MyMultiInterfaceMode.OFF);
