@@ -165,11 +165,10 @@ namespace Killer
                                 StaticLogger.logger.SendInfo($"$$ Verified legitimate instance found (PID: {process.Id})");
 
                                 // 기존 창 활성화
-                                IntPtr hWnd = IntPtr.Zero;
                                 // The lookup is by window title, which is the only handle
                                 // available here. If MainTitle changes, the process-name title
                                 // below is the fallback.
-                                hWnd = Win32APIs.FindWindow(null, KStringDB.KStringDB.MainTitle);
+                                IntPtr hWnd = Win32APIs.FindWindow(null, KStringDB.KStringDB.MainTitle);
                                 StaticLogger.logger.SendVerbose($"$$ Window handle = {hWnd}");
                                 if (hWnd == IntPtr.Zero)
                                 {

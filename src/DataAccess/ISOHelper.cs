@@ -105,29 +105,28 @@ namespace Killer.DataAccess
         {
             try
             {
-                AutoOCPlatformEligibility platformEligibityResult = new AutoOCPlatformEligibility();
-                platformEligibityResult = await _client!.GetPlatformCompatibilityAsync();
-                _hwSku = platformEligibityResult.HWSKU;
+                AutoOCPlatformEligibility platformEligibilityResult = await _client!.GetPlatformCompatibilityAsync();
+                _hwSku = platformEligibilityResult.HWSKU;
                 // UPV is reported only as "Enabled" or left null, and the error popup later turns
                 // null into "-"; a false and a missing value look the same there.
-                _biosUPV = (platformEligibityResult.IsUPVEnabled is not null && platformEligibityResult.IsUPVEnabled.Value) ? "Enabled" : null;
-                _ipfVersion = platformEligibityResult.IPFVersion;
-                _xtuVersion = platformEligibityResult.XTUVersion;
+                _biosUPV = (platformEligibilityResult.IsUPVEnabled is not null && platformEligibilityResult.IsUPVEnabled.Value) ? "Enabled" : null;
+                _ipfVersion = platformEligibilityResult.IPFVersion;
+                _xtuVersion = platformEligibilityResult.XTUVersion;
 
                 // Live polling starts only on supported systems. An unsupported system with no
                 // flags list shows neither data nor a popup.
-                if (platformEligibityResult.IsISOSupportedSystem)
+                if (platformEligibilityResult.IsISOSupportedSystem)
                 {
                     AutoOverclockModel.ShowErrorPopup = false;
                     await GetPageDataAsync();
                 }
-                else if (!platformEligibityResult.IsISOSupportedSystem && platformEligibityResult.CompatibilityFlags is not null)
+                else if (!platformEligibilityResult.IsISOSupportedSystem && platformEligibilityResult.CompatibilityFlags is not null)
                 {
-                    BuildErrorModel(platformEligibityResult.CompatibilityFlags);
+                    BuildErrorModel(platformEligibilityResult.CompatibilityFlags);
                     AutoOverclockModel.IsPageDataReady = true;
                     // The page is marked ready even though no data will come, so the loading state
                     // is replaced by the error popup.
-                    AutoOverclockModel.ShowErrorPopup = !platformEligibityResult.IsISOSupportedSystem;
+                    AutoOverclockModel.ShowErrorPopup = !platformEligibilityResult.IsISOSupportedSystem;
                 }
             }
             catch (Exception e)
@@ -481,7 +480,7 @@ namespace Killer.DataAccess
             string isOnOff = (IsToEnable) ? "On" : "Off";
             try
             {
-                var result = new AutoOCResult();
+                AutoOCResult result;
                 if (IsToEnable)
                     result = await _client!.TurnOnAutoOverclockingAsync();
                 else

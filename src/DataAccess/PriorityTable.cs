@@ -172,7 +172,7 @@ namespace Killer.DataAccess
         {
             bool success, resetPriorityDefaultCodePathHadToBeUsed = false;
 
-            success = ((ServiceHelper)Globals.MainHelper).toggleBWC(userSetBWCEnabled, ref resetPriorityDefaultCodePathHadToBeUsed);
+            success = Globals.MainHelper.toggleBWC(userSetBWCEnabled, ref resetPriorityDefaultCodePathHadToBeUsed);
 
             if ((!userSetBWCEnabled) && success)
             {
