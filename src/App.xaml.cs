@@ -187,10 +187,10 @@ namespace Killer
                                         // SW_RESTORE follows focus so a minimized window is
                                         // restored. Both results are only logged; this copy exits
                                         // whether or not activation worked.
-                                        bool b = Win32APIs.SetForegroundWindow(hWnd);
-                                        StaticLogger.logger.SendVerbose($"$$ SetForegroundWindow result = {b}");
-                                        b = Win32APIs.ShowWindow(hWnd, Win32APIs.SW_RESTORE);
-                                        StaticLogger.logger.SendVerbose($"$$ ShowWindowAsync result = {b}");
+                                        bool result = Win32APIs.SetForegroundWindow(hWnd);
+                                        StaticLogger.logger.SendVerbose($"$$ SetForegroundWindow result = {result}");
+                                        result = Win32APIs.ShowWindow(hWnd, Win32APIs.SW_RESTORE);
+                                        StaticLogger.logger.SendVerbose($"$$ ShowWindowAsync result = {result}");
                                     }
                                     else
                                     {

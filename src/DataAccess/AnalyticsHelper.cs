@@ -59,7 +59,7 @@ namespace Killer.DataAccess
                     // Only types present in DictIntelEventToNotifType are kept, so the indexer
                     // lookup below cannot miss. Each series is sorted newest first so Take keeps
                     // recent buckets, then Reverse returns it oldest first for the chart.
-                    var optmizations = events
+                    var optimizations = events
                     .Where(r => r.ProviderID == DBPROVIDER_NS && Globals.DictIntelEventToNotifType.ContainsKey(r.Type))
                     .GroupBy(r => r.Type)
                     .Select(g => new OptimizationsModel
@@ -103,7 +103,7 @@ namespace Killer.DataAccess
                        .ToList()
                     }
                     ).ToList();
-                    Globals.MainHelper.AddOptimization(optmizations);
+                    Globals.MainHelper.AddOptimization(optimizations);
 
 
                     UIUtils.StaticLogger.logger.SendVerbose("IntelligenceEvents - count " + events.Count);

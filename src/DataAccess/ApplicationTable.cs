@@ -33,10 +33,10 @@ namespace Killer.DataAccess
         /// </summary>
         public void UpdateTable(List<IProcessDomainInfo> processDomains)
         {
-            string tmpName;
-            ApplicationModel tmpIGApp;
-            double tmpTrafficUp = 0;
-            double tmpTrafficDown = 0;
+            string fileName;
+            ApplicationModel appModel;
+            double totalTrafficUp = 0;
+            double totalTrafficDown = 0;
 
             // update the table per normal
 
@@ -49,30 +49,30 @@ namespace Killer.DataAccess
 
             // Caches the interface type per interface ID so the helper lookup runs once per
             // distinct ID within this update.
-            Dictionary<int, SimpleInterfaceType> tmpDict = new Dictionary<int, SimpleInterfaceType>();
+            Dictionary<int, SimpleInterfaceType> interfaceTypeById = new Dictionary<int, SimpleInterfaceType>();
             foreach (IProcessDomainInfo pDomainInfo in processDomains)
             {
-                tmpName = Path.GetFileName(pDomainInfo.Name);
+                fileName = Path.GetFileName(pDomainInfo.Name);
                 SimpleInterfaceType simpleInterfaceType;
-                if (tmpDict.ContainsKey(pDomainInfo.NetworkInterfaceInfoID))
+                if (interfaceTypeById.ContainsKey(pDomainInfo.NetworkInterfaceInfoID))
                 {
-                    simpleInterfaceType = tmpDict[pDomainInfo.NetworkInterfaceInfoID];
+                    simpleInterfaceType = interfaceTypeById[pDomainInfo.NetworkInterfaceInfoID];
                 }
                 else
                 {
                     simpleInterfaceType = Globals.MainHelper.GetTypeFromInterfaceID(pDomainInfo.NetworkInterfaceInfoID);
-                    tmpDict.Add(pDomainInfo.NetworkInterfaceInfoID, simpleInterfaceType);
+                    interfaceTypeById.Add(pDomainInfo.NetworkInterfaceInfoID, simpleInterfaceType);
                 }
                 // Matching is on file name only, so two processes with the same executable name in
                 // different folders share one row, and their stats overwrite each other within one
                 // update.
-                tmpIGApp = ApplicationsColl.FirstOrDefault(x => x.Name.Equals(tmpName, StringComparison.CurrentCultureIgnoreCase));
-                if (tmpIGApp == null)
+                appModel = ApplicationsColl.FirstOrDefault(x => x.Name.Equals(fileName, StringComparison.CurrentCultureIgnoreCase));
+                if (appModel == null)
                 {
                     // first time seeing this application
-                    tmpIGApp = new()
+                    appModel = new()
                     {
-                        Name = tmpName,
+                        Name = fileName,
                         NameWithPath = pDomainInfo.Name,
                         Description = pDomainInfo.Description,
                         Category = pDomainInfo.Category,
@@ -88,17 +88,17 @@ namespace Killer.DataAccess
                     };
                     // Statistics go in before the entry is added, so the UI never shows a new row
                     // with empty bandwidth.
-                    tmpIGApp.updateStats(pDomainInfo.Name, pDomainInfo.Category,
+                    appModel.updateStats(pDomainInfo.Name, pDomainInfo.Category,
                         pDomainInfo.BandwidthUp.Bandwidth, pDomainInfo.BandwidthDown.Bandwidth,
                         pDomainInfo.BandwidthLimitUp, pDomainInfo.BandwidthLimitDown, pDomainInfo.Pinned, pDomainInfo.Priority, 
                         KUIHelper.DictInterfaceTypeToFriendlyString[simpleInterfaceType],
                         KUIHelper.DictInterfaceTypeToDrawingBrushName[simpleInterfaceType]);
-                    ApplicationsColl.Add(tmpIGApp);
+                    ApplicationsColl.Add(appModel);
                     Console.WriteLine(pDomainInfo.NetworkInterfaceInfoID);
                 }
                 else
                 {
-                    tmpIGApp.updateStats(pDomainInfo.Name, pDomainInfo.Category,
+                    appModel.updateStats(pDomainInfo.Name, pDomainInfo.Category,
                         pDomainInfo.BandwidthUp.Bandwidth, pDomainInfo.BandwidthDown.Bandwidth,
                         pDomainInfo.BandwidthLimitUp, pDomainInfo.BandwidthLimitDown, pDomainInfo.Pinned, pDomainInfo.Priority, 
                         KUIHelper.DictInterfaceTypeToFriendlyString[simpleInterfaceType],
@@ -107,16 +107,16 @@ namespace Killer.DataAccess
 
                 // Totals use the per-application differences computed by updateStats, not the raw
                 // bandwidth, so they reflect traffic since the previous update.
-                tmpTrafficDown += tmpIGApp.BandwidthDiffDown;
-                tmpTrafficUp += tmpIGApp.BandwidthDiffUp;
+                totalTrafficDown += appModel.BandwidthDiffDown;
+                totalTrafficUp += appModel.BandwidthDiffUp;
 
-                tmpIGApp.TicksSinceUpdate = 0;
+                appModel.TicksSinceUpdate = 0;
 
             }
 
             // Overwritten on every update; an empty snapshot sets both totals to zero.
-            Globals.TrafficInformation.BandwidthUpMb = tmpTrafficUp;
-            Globals.TrafficInformation.BandwidthDownMb = tmpTrafficDown;
+            Globals.TrafficInformation.BandwidthUpMb = totalTrafficUp;
+            Globals.TrafficInformation.BandwidthDownMb = totalTrafficDown;
 
             // Runs after the totals are set, so entries removed here have already been left out of
             // this update's sums.

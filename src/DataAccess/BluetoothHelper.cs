@@ -386,21 +386,21 @@ namespace Killer.DataAccess
                                             // Between timed reads, the cached level is used. The
                                             // device is queried only when the cache has no entry
                                             // for this address.
-                                            if (!Globals.MainHelper.batteryLevel.TryGetValue(info.DeviceAddress, out string tmp))
+                                            if (!Globals.MainHelper.batteryLevel.TryGetValue(info.DeviceAddress, out string cachedLevel))
                                             {
-                                                tmp = await Globals.MainHelper.GetBluetoothBatteryLevelAsync(bluetoothLeDevice, info.DeviceAddress);
-                                                Globals.MainHelper.batteryLevel[info.DeviceAddress] = tmp;
+                                                cachedLevel = await Globals.MainHelper.GetBluetoothBatteryLevelAsync(bluetoothLeDevice, info.DeviceAddress);
+                                                Globals.MainHelper.batteryLevel[info.DeviceAddress] = cachedLevel;
                                             }
-                                            info.BatteryPercentage = tmp;
+                                            info.BatteryPercentage = cachedLevel;
                                         }
                                         else if (existingModelInBTList != null && existingModelInBTList.BatteryPercentage == null)
                                         {
-                                            if (!Globals.MainHelper.batteryLevel.TryGetValue(info.DeviceAddress, out string tmp))
+                                            if (!Globals.MainHelper.batteryLevel.TryGetValue(info.DeviceAddress, out string cachedLevel))
                                             {
-                                                tmp = await Globals.MainHelper.GetBluetoothBatteryLevelAsync(bluetoothLeDevice, info.DeviceAddress);
-                                                Globals.MainHelper.batteryLevel[info.DeviceAddress] = tmp;
+                                                cachedLevel = await Globals.MainHelper.GetBluetoothBatteryLevelAsync(bluetoothLeDevice, info.DeviceAddress);
+                                                Globals.MainHelper.batteryLevel[info.DeviceAddress] = cachedLevel;
                                             }
-                                            existingModelInBTList.BatteryPercentage = tmp;
+                                            existingModelInBTList.BatteryPercentage = cachedLevel;
                                         }
                                         Globals.MainHelper.timeoutForBatteryLevel[info.DeviceAddress]++;
                                     }

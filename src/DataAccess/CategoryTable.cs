@@ -38,30 +38,30 @@ namespace Killer.DataAccess
         /// </summary>
         public void UpdateTable(List<ICategoryInfo> SCatInfos)
         {
-            ServiceHelper.CategoryID tmpID;
+            ServiceHelper.CategoryID categoryId;
             foreach (var category in SCatInfos)
             {
                 {
                     // Names not found in the mapping fall back to MISC, and MISC is always
                     // skipped, so neither unknown names nor a real MISC category are ever added.
-                    tmpID = ServiceHelper.CategoryID.MISC;
+                    categoryId = ServiceHelper.CategoryID.MISC;
                     if (ServiceHelper.DictCatIDToServiceString.Values.Contains(category.Name))
                     {
                         // Reverse lookup by value; if several IDs map to the same name, the first
                         // one found wins.
-                        tmpID = ServiceHelper.DictCatIDToServiceString.FirstOrDefault(x => x.Value == category.Name).Key;
+                        categoryId = ServiceHelper.DictCatIDToServiceString.FirstOrDefault(x => x.Value == category.Name).Key;
                     }
-                    if (tmpID.Equals(ServiceHelper.CategoryID.MISC))
+                    if (categoryId.Equals(ServiceHelper.CategoryID.MISC))
                     {
                         Console.WriteLine($"Skipping cat name = {category.Name} ");
                         continue;
                     }
-                    CategoryModel tmpCat = CategoryCollection.FirstOrDefault(x => x.categoryID == tmpID);
-                    if (tmpCat != null)
+                    CategoryModel existingCategory = CategoryCollection.FirstOrDefault(x => x.categoryID == categoryId);
+                    if (existingCategory != null)
                     {
                         // Only the priority of an existing category is refreshed; name, icon and
                         // colour stay as they were first created.
-                        tmpCat.Priority = category.Priority;
+                        existingCategory.Priority = category.Priority;
                     }
                     else
                     {
@@ -71,8 +71,8 @@ namespace Killer.DataAccess
                             IconName = KUIHelper.DictCatIDToDrawingBrushName[ServiceHelper.DictServiceStrToCatID[category.Name]],
                             Color = KUIHelper.DictCatIDToSolidColorBrush[ServiceHelper.DictServiceStrToCatID[category.Name]],
                             Priority = category.Priority,
-                            categoryID = tmpID,
-                            FriendlyName = KUIHelper.DictCategoryIDToLocalizedStrings[tmpID],
+                            categoryID = categoryId,
+                            FriendlyName = KUIHelper.DictCategoryIDToLocalizedStrings[categoryId],
                         });
                     }
                 }

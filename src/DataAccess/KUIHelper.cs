@@ -480,11 +480,11 @@ namespace Killer.DataAccess
         public void SetGameFastActions(List<string> listServiceNames)
         {
             List<IGroupBoostActionInfo> actionInfoList = new List<IGroupBoostActionInfo>();
-            foreach (var done in listServiceNames)
+            foreach (var serviceName in listServiceNames)
             {
                 // Each listed service is sent as an action that disables and stops it under the
                 // GAMEFAST_STR group.
-                actionInfoList.Add(GroupBoostActionInfoFactory.CreateGroupBoostActionInfo(GAMEFAST_STR, done, ServiceStart.SERVICESTART_DISABLED, ServiceState.SERVICESTATE_STOPPED, false));
+                actionInfoList.Add(GroupBoostActionInfoFactory.CreateGroupBoostActionInfo(GAMEFAST_STR, serviceName, ServiceStart.SERVICESTART_DISABLED, ServiceState.SERVICESTATE_STOPPED, false));
             }
             bool bReturn = ServiceHelper._killerService.GroupBoostManager.SetBoostedGroupCategoryActionList(GAMEFAST_STR, actionInfoList);
             StaticLogger.logger.SendVerbose($"{(bReturn ? "" : "ERROR: ")}GameFast SetBoostedGroupCategoryActionList count == {actionInfoList.Count}, {bReturn}");

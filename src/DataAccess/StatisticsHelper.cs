@@ -85,7 +85,7 @@ namespace Killer.DataAccess
             _CategoriesTimeSpanDict.Clear();
             // Adds a zero entry for every category string; a category missing here would make the
             // indexer in UpdateAppData throw.
-            ServiceHelper.categoryStrs.ForEach(catStr => ff(catStr));
+            ServiceHelper.categoryStrs.ForEach(catStr => AddEmptyCategoryTime(catStr));
 
         }
 
@@ -163,8 +163,8 @@ namespace Killer.DataAccess
             }
 
             long bandwidthUp, bandwidthDown;
-            NetworkInterface_ConnectionType temp;
-            int timi;
+            NetworkInterface_ConnectionType connectionType;
+            int statBandwidth;
             try
             {
                 // Existing entries are reset rather than removed, so the list objects and their
@@ -183,37 +183,37 @@ namespace Killer.DataAccess
 
                 foreach (IAppDomainStatistics stat in result)
                 {
-                    temp = StatisticsAccessPoint.GetNetworkConnectionType(stat.NetworkInterfaceType);
+                    connectionType = StatisticsAccessPoint.GetNetworkConnectionType(stat.NetworkInterfaceType);
                     // A Wi-Fi record with no positive score is counted as OTHER, so it does not
                     // affect Wi-Fi score averages.
-                    if (temp == NetworkInterface_ConnectionType.WIFI && stat.Score <= 0)
+                    if (connectionType == NetworkInterface_ConnectionType.WIFI && stat.Score <= 0)
                     {
-                        temp = NetworkInterface_ConnectionType.OTHER;
+                        connectionType = NetworkInterface_ConnectionType.OTHER;
                     }
 
                     categoryID = GetCategoryID(stat.Category);
 
-                    timi = stat.BandwidthUp;
+                    statBandwidth = stat.BandwidthUp;
                     // Round-trips an int through text into a long; parsing an int's own text
                     // always succeeds, so the 0 fallback is never taken.
-                    if (!Int64.TryParse(timi.ToString(), out bandwidthUp))
+                    if (!Int64.TryParse(statBandwidth.ToString(), out bandwidthUp))
                     {
                         bandwidthUp = 0;
                     }
-                    timi = stat.BandwidthDown;
-                    if (!Int64.TryParse(timi.ToString(), out bandwidthDown))
+                    statBandwidth = stat.BandwidthDown;
+                    if (!Int64.TryParse(statBandwidth.ToString(), out bandwidthDown))
                     {
                         bandwidthDown = 0;
                     }
 
 
                     AddConnection(stat.Name, stat.Description, stat.Category, stat.Duration, bandwidthUp, bandwidthDown, stat.Type);
-                    AddAccessPoint(stat.NetworkName, stat.MACAddress, stat.Duration, bandwidthDown + bandwidthUp, stat.Score, temp);
+                    AddAccessPoint(stat.NetworkName, stat.MACAddress, stat.Duration, bandwidthDown + bandwidthUp, stat.Score, connectionType);
                     // Duration is in seconds; for example 5400 adds 1.5 hours to that category.
                     TimeSpan catTimeSpan = this._CategoriesTimeSpanDict[ServiceHelper.categoryStrs[(int)categoryID]];
                     this._CategoriesTimeSpanDict[ServiceHelper.categoryStrs[(int)categoryID]] = catTimeSpan.Add(new TimeSpan(0, 0, stat.Duration));
 
-                    _BandwidthPast7Days.Add(temp, bandwidthUp, bandwidthDown, stat.TimeStart, stat.TimeEnd);
+                    _BandwidthPast7Days.Add(connectionType, bandwidthUp, bandwidthDown, stat.TimeStart, stat.TimeEnd);
                 }
             }
             catch
@@ -286,7 +286,7 @@ namespace Killer.DataAccess
         /// <summary>
         /// Throws on a duplicate key, so Clear must empty the dictionary before reseeding.
         /// </summary>
-        private void ff(string catStr)
+        private void AddEmptyCategoryTime(string catStr)
         {
             _CategoriesTimeSpanDict.Add(catStr, new System.TimeSpan(0, 0, 0, 0));
         }

@@ -197,16 +197,16 @@ namespace Killer.DataAccess
 
             try
             {
-                string qrevltxt;
+                string wifiJoinText;
                 string imgFgColor = "#000000";
                 string imgBgColor = "#ffffff";
                 // Standard Wi-Fi join text, WIFI:T:WPA;S:<ssid>;P:<password>;; ; the characters
                 // \ ; , : and " in the SSID or password are escaped with a backslash.
                 string Escape(string value) => System.Text.RegularExpressions.Regex.Replace(value, @"[\\;,:""]", m => "\\" + m.Value);
-                qrevltxt = "WIFI:T:WPA;S:" + Escape(ssid) + ";P:" + Escape(pass) + ";;";
+                wifiJoinText = "WIFI:T:WPA;S:" + Escape(ssid) + ";P:" + Escape(pass) + ";;";
 
                 using (QRCodeGenerator qrGenerator = new QRCodeGenerator())
-                using (QRCodeData qrCodeData = qrGenerator.CreateQrCode(qrevltxt, QRCodeGenerator.ECCLevel.Q))
+                using (QRCodeData qrCodeData = qrGenerator.CreateQrCode(wifiJoinText, QRCodeGenerator.ECCLevel.Q))
                 using (QRCode qrCode = new QRCode(qrCodeData))
                 {
                     // 20 pixels per module, black on white, with the quiet zone drawn.
