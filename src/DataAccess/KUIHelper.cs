@@ -562,7 +562,6 @@ namespace Killer.DataAccess
         public void GetInterfaceInfo()
         {       
             List<INetworkInterfaceInfo> ifaces = this.getInterfaceList();
-            int defaultindex = 0;
             if(Globals.NetworkInterfaceTable.networkInterfaces == null)
             {
                 Globals.NetworkInterfaceTable.networkInterfaces = new ObservableCollection<INetworkInterfaceInfoDetailed>();
@@ -578,7 +577,6 @@ namespace Killer.DataAccess
                 {
                     Globals.NetworkInterfaceTable.selectedNetworkInterface = info;
                 }
-                defaultindex++;
             }
         }
 

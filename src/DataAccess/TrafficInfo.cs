@@ -120,7 +120,7 @@ namespace Killer.DataAccess
             set
             {
                 _uploadOverMin = value;
-                NotifyPropertyChanged(); ;
+                NotifyPropertyChanged();
             }
             get { return _uploadOverMin; }
         }
@@ -131,7 +131,7 @@ namespace Killer.DataAccess
             set
             {
                 _downloadOverMin = value;
-                NotifyPropertyChanged(); ;
+                NotifyPropertyChanged();
             }
             get { return _downloadOverMin; }
         }
@@ -142,7 +142,7 @@ namespace Killer.DataAccess
             set
             {
                 _top5BandwidthDiffDownOverTime = value;
-                NotifyPropertyChanged(); ;
+                NotifyPropertyChanged();
             }
             get { return _top5BandwidthDiffDownOverTime; }
         }
@@ -154,7 +154,7 @@ namespace Killer.DataAccess
             set
             {
                 _top5BandwidthDiffUpOverTime = value;
-                NotifyPropertyChanged(); ;
+                NotifyPropertyChanged();
             }
             get { return _top5BandwidthDiffUpOverTime; }
         }
@@ -166,7 +166,7 @@ namespace Killer.DataAccess
             set
             {
                 _top5PinnedBandwidthDiffDownOverTime = value;
-                NotifyPropertyChanged(); ;
+                NotifyPropertyChanged();
             }
             get { return _top5PinnedBandwidthDiffDownOverTime; }
         }
@@ -178,7 +178,7 @@ namespace Killer.DataAccess
             set
             {
                 _top5PinnedBandwidthDiffUpOverTime = value;
-                NotifyPropertyChanged(); ;
+                NotifyPropertyChanged();
             }
             get { return _top5PinnedBandwidthDiffUpOverTime; }
         }

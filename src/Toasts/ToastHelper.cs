@@ -81,7 +81,7 @@ namespace Killer.Toasts
         {
             // An empty config value deserializes to null, which is replaced by an empty list
             // below.
-            var HiddenBSSIDs = JsonConvert.DeserializeObject<List<string>>(ServiceHelper.GetConfigAttributeString("HiddenPopUps", ""));
+            var HiddenBSSIDs = JsonConvert.DeserializeObject<List<string>>(ServiceHelper.GetConfigAttributeString(KUIHelper.CONFIG_HIDDENTOASTS, ""));
 
             if (HiddenBSSIDs == null)
             {
@@ -92,7 +92,7 @@ namespace Killer.Toasts
             HiddenBSSIDs.Add(BSSID);
 
             // The whole list is written back and replaces the previous value.
-            ServiceHelper.SetConfigAttribute("HiddenPopUps", JsonConvert.SerializeObject(HiddenBSSIDs));
+            ServiceHelper.SetConfigAttribute(KUIHelper.CONFIG_HIDDENTOASTS, JsonConvert.SerializeObject(HiddenBSSIDs));
 
         }
 
