@@ -357,8 +357,8 @@ namespace Killer
             bValue = darkmodeEnabled;
             // Marshal.SizeOf<bool>() is 4, the size of the Win32 BOOL this attribute expects. The
             // returned HRESULT, 0 on success, is only logged.
-            int suc = DwmSetWindowAttribute(hWnd, DWMWINDOWATTRIBUTE.DWMWA_USE_IMMERSIVE_DARK_MODE, ref bValue, Marshal.SizeOf<bool>());
-            StaticLogger.logger.SendVerbose("ChangeTitleBar DwmSetWindowAttribute " + suc + ", darkmodeEnabled " + darkmodeEnabled);
+            int hResult = DwmSetWindowAttribute(hWnd, DWMWINDOWATTRIBUTE.DWMWA_USE_IMMERSIVE_DARK_MODE, ref bValue, Marshal.SizeOf<bool>());
+            StaticLogger.logger.SendVerbose("ChangeTitleBar DwmSetWindowAttribute " + hResult + ", darkmodeEnabled " + darkmodeEnabled);
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace Killer.DataAccess
     public class ErrorMessagesModel
     {
         // Must default to "Overclocking Unavailable"
-        private string _errorTile;
+        private string _errorTitle;
 
         /// <summary>
         /// Seeds the title so a model that never has ErrorTitle set still shows the
@@ -14,13 +14,13 @@ namespace Killer.DataAccess
         /// </summary>
         public ErrorMessagesModel()
         {
-            _errorTile = ErrorMessages.ErrorTileTitle;
+            _errorTitle = ErrorMessages.ErrorTileTitle;
         }
 
         public string ErrorTitle
         {
-            get { return _errorTile; }
-            set { _errorTile = value; }
+            get { return _errorTitle; }
+            set { _errorTitle = value; }
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace Killer.DataAccess
         public static (List<ISeries> series, List<Axis> axesx, List<Axis> axesy) LoadTrafficChartWithFilters(string selectedDuration, string selectedApps, string selectedDirection, TrafficInfo? trafficInfo)
         {
             var durationLength = GetLengthFromDuration(selectedDuration);
-            var filteredData = GetFilterdData(selectedApps, selectedDirection, trafficInfo);
+            var filteredData = GetFilteredData(selectedApps, selectedDirection, trafficInfo);
 
             var series = new List<ISeries>();
             // The limits start at 0..10 and only widen, so the Y axis always includes zero and
@@ -211,7 +211,7 @@ namespace Killer.DataAccess
             return 12; // defaults to 1 min on page load
         }
 
-        private static IEnumerable<ApplicationLineDataModel> GetFilterdData(string apps, string direction, TrafficInfo? info)
+        private static IEnumerable<ApplicationLineDataModel> GetFilteredData(string apps, string direction, TrafficInfo? info)
         {
             // No traffic info yields no streams, so the chart falls back to its default limits.
             if (info == null)

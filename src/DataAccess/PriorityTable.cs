@@ -32,10 +32,10 @@ namespace Killer.DataAccess
         /// Gaming and CloudAndCollab alongside UpdatesAndDownloads, copying their priority, colour
         /// and hours.
         /// </summary>
-        public void GroupPriorities(ObservableCollection<CategoryModel> CatgoryCollection)
+        public void GroupPriorities(ObservableCollection<CategoryModel> categoryCollection)
         {
             bool isnew = false;
-            foreach (CategoryModel category in CatgoryCollection)
+            foreach (CategoryModel category in categoryCollection)
             {
                 // Matches by reference through List.Contains, so a fresh CategoryModel instance
                 // for the same category is treated as new and gets another group.

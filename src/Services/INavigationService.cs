@@ -11,6 +11,6 @@ namespace Killer.Services
         void NavigateTo<T>(string name, int tab) where T : Killer.Core.ViewModel;
         event EventHandler<Killer.Core.ViewModel> CurrentViewChange;
         Killer.Core.ViewModel CurrentView { get; }
-        void NavigateTo<T>(string v) where T : Killer.Core.ViewModel;
+        void NavigateTo<T>(string name) where T : Killer.Core.ViewModel;
     }
 }
