@@ -130,17 +130,17 @@ namespace Killer.DataAccess
             {
                 ServiceCollection = new ObservableCollection<GameFastServiceModel>();
             }
-            var foundapp = ServiceCollection.FirstOrDefault(x => x.ServiceName == newservice.ServiceName);
-            if (foundapp == null)
+            var foundService = ServiceCollection.FirstOrDefault(x => x.ServiceName == newservice.ServiceName);
+            if (foundService == null)
             {
                 ServiceCollection.Add(newservice);
             }
             else
             {
-                // we've seen this app before
-                foundapp.ServiceState = newservice.ServiceState;
-                foundapp.Description = newservice.Description;
-                foundapp.IsPaused = newservice.IsPaused;
+                // we've seen this service before
+                foundService.ServiceState = newservice.ServiceState;
+                foundService.Description = newservice.Description;
+                foundService.IsPaused = newservice.IsPaused;
 
             }
         }

@@ -258,8 +258,7 @@ namespace Killer.DataAccess
         /// </summary>
         protected void AddConnection(string AppName, string Desc, string Category, int Duration, long BandwidthUp, long BandwidthDown, int Type)
         {
-            StatisticsAppData appdata = null;
-            appdata = this.StatisticsAppDataList.FirstOrDefault(x => x.Name == AppName);
+            StatisticsAppData appdata = this.StatisticsAppDataList.FirstOrDefault(x => x.Name == AppName);
 
             if (appdata == null)
             {
