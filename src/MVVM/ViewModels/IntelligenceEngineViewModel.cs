@@ -229,7 +229,7 @@ namespace Killer.MVVM.ViewModels
             {
                 // The match is by reference, not by value equality, so a selected model that was
                 // replaced by an equal copy finds no series and nothing is highlighted.
-                var selectedSeries = WifiSeries.OfType<LineSeries<ObservablePoint>>().FirstOrDefault(series => series.Tag is AccessPointModel accessPoint && (object)accessPoint == (object)SelectedAccessPoint);
+                var selectedSeries = WifiSeries.OfType<LineSeries<ObservablePoint>>().FirstOrDefault(series => series.Tag is AccessPointModel accessPoint && accessPoint == SelectedAccessPoint);
                 // Every series except the selected one is kept, and the selected one is re-added
                 // last so it draws on top.
                 var otherSeries = WifiSeries.OfType<LineSeries<ObservablePoint>>().Where(series => !(series == selectedSeries)).ToList();
@@ -601,7 +601,7 @@ namespace Killer.MVVM.ViewModels
                     MinStep = 1,
                     Labeler = value => ((int)value).ToString(),
                     LabelsPaint = new SolidColorPaint(ColorToSKColorConverter.GetSKColor("TextCharts")),
-                    SeparatorsPaint = new SolidColorPaint(ColorToSKColorConverter.GetSKColor("BorderChart").WithAlpha(_iBAND_5GHZ_RangeMax)),
+                    SeparatorsPaint = new SolidColorPaint(ColorToSKColorConverter.GetSKColor("BorderChart").WithAlpha(165)),
                     CrosshairPaint = new SolidColorPaint(ColorToSKColorConverter.GetSKColor("TextCharts"))
                 }
             };
