@@ -376,13 +376,13 @@ namespace Killer.MVVM.ViewModels
         /// </summary>
         public void Load_TrafficInfo()
         {
-            var (networkTraficChartSeries, networkTrafficChartXAxes, networkTrafficChartYAxes) = NetworkTrafficChartHelper.LoadTrafficChart(TrafficInformation);
+            var (networkTrafficChartSeries, networkTrafficChartXAxes, networkTrafficChartYAxes) = NetworkTrafficChartHelper.LoadTrafficChart(TrafficInformation);
 
             // The legend paint is taken from the current theme resource on each load, so a theme
             // change picks up the new text color.
             LegendColor = new SolidColorPaint(ColorToSKColorConverter.GetSKColor("TextCharts"));
             OnPropertyChanged(nameof(LegendColor));
-            NetworkTrafficChartSeries = new ObservableCollection<ISeries>(networkTraficChartSeries);
+            NetworkTrafficChartSeries = new ObservableCollection<ISeries>(networkTrafficChartSeries);
             NetworkTrafficChartXAxes = new List<Axis>(networkTrafficChartXAxes);
             NetworkTrafficChartYAxes = new List<Axis>(networkTrafficChartYAxes);
             OnPropertyChanged(nameof(NetworkTrafficChartSeries));
@@ -479,13 +479,10 @@ namespace Killer.MVVM.ViewModels
         public void LoadOptimizations()
         {
             var (optimizationsSeries, xAxes, yAxes, maxYValue) = OptimizationChartHelper.LoadOptimizations(OptimizationsList, OptimizationsWeShowList, OptimizationFilter);
-            ObservableCollection<ISeries> tempOptimizationSeries = optimizationsSeries;
-            List<Axis> tempXAxis = xAxes;
-            List<Axis> tempYAxis = yAxes;
 
-            OptimizationsSeries = tempOptimizationSeries;
-            XAxes = tempXAxis;
-            YAxes = tempYAxis;
+            OptimizationsSeries = optimizationsSeries;
+            XAxes = xAxes;
+            YAxes = yAxes;
             // OptimizationYMax is a plain property, so assigning it raises no change event by
             // itself.
             OptimizationYMax = maxYValue;
