@@ -143,7 +143,7 @@ public class MainViewModel : Core.ViewModel
       ShowLoadingPanel = true;
 
       // Runs the service start off the UI thread so the loading panel stays responsive.
-      var result = await Task.Run(() => ((UIUtils.ServiceHelper)DataAccess.Globals.MainHelper).CallProcess());
+      var result = await Task.Run(() => DataAccess.Globals.MainHelper.CallProcess());
 
       if (result == 0)
       {
