@@ -397,28 +397,28 @@ namespace Killer.MVVM.Models
             else if (type == "64") _device_class = KUIHelper.BTDeviceType.PHONE; 
             else
             {
-                int deviceClad;
-                if (int.TryParse(type, out deviceClad))
+                int deviceClass;
+                if (int.TryParse(type, out deviceClass))
                 {
                     // Zero, negative or non-numeric input maps to UNKNOWN.
-                    if (deviceClad > 0) 
+                    if (deviceClass > 0) 
                     { 
                         // The order matters: the first matching rule wins, so an earbud pattern
                         // must be tested before its headset subset, and the bare bit 10 rule must
                         // stay last.
-                        if (IsBitSet(deviceClad, 21) && IsBitSet(deviceClad, 18) && IsBitSet(deviceClad, 10) && IsBitSet(deviceClad, 14)) _device_class = KUIHelper.BTDeviceType.EARBUDS; 
-                        else if (IsBitSet(deviceClad, 21) && IsBitSet(deviceClad, 18) && IsBitSet(deviceClad, 10)) _device_class = KUIHelper.BTDeviceType.HEADSET; 
-                        else if (!IsBitSet(deviceClad, 11) && IsBitSet(deviceClad, 10) && !IsBitSet(deviceClad, 9) && IsBitSet(deviceClad, 8) && IsBitSet(deviceClad, 14)) _device_class = KUIHelper.BTDeviceType.KEYBOARD; 
-                        else if (IsBitSet(deviceClad, 13) && IsBitSet(deviceClad, 6) && !IsBitSet(deviceClad, 7) && !IsBitSet(deviceClad, 11)) _device_class = KUIHelper.BTDeviceType.KEYBOARD; 
-                        else if (IsBitSet(deviceClad, 12) && !IsBitSet(deviceClad, 11) && IsBitSet(deviceClad, 10) && !IsBitSet(deviceClad, 9) && IsBitSet(deviceClad, 8) && !IsBitSet(deviceClad, 6)) _device_class = KUIHelper.BTDeviceType.MOUSE; 
-                        else if (!IsBitSet(deviceClad, 12) && !IsBitSet(deviceClad, 11) && !IsBitSet(deviceClad, 10) && !IsBitSet(deviceClad, 9) && IsBitSet(deviceClad, 8)) _device_class = KUIHelper.BTDeviceType.LAPTOP; 
-                        else if (!IsBitSet(deviceClad, 12) && !IsBitSet(deviceClad, 11) && IsBitSet(deviceClad, 10) && !IsBitSet(deviceClad, 9) && IsBitSet(deviceClad, 8) && IsBitSet(deviceClad, 7)) _device_class = KUIHelper.BTDeviceType.MOUSE; 
-                        else if (IsBitSet(deviceClad, 10) && IsBitSet(deviceClad, 13)) _device_class = KUIHelper.BTDeviceType.UNKNOWN; 
-                        else if (IsBitSet(deviceClad, 10) && IsBitSet(deviceClad, 2) && IsBitSet(deviceClad, 3)) _device_class = KUIHelper.BTDeviceType.SPEAKER; 
-                        else if (IsBitSet(deviceClad, 10) && IsBitSet(deviceClad, 3) && IsBitSet(deviceClad, 4) && IsBitSet(deviceClad, 5) && IsBitSet(deviceClad, 6) && !IsBitSet(deviceClad, 2)) _device_class = KUIHelper.BTDeviceType.TV; 
-                        else if (IsBitSet(deviceClad, 22) && IsBitSet(deviceClad, 20) && IsBitSet(deviceClad, 19) && IsBitSet(deviceClad, 9)) _device_class = KUIHelper.BTDeviceType.PHONE; 
-                        else if (IsBitSet(deviceClad, 21) && IsBitSet(deviceClad, 10)) _device_class = KUIHelper.BTDeviceType.AUDIO; 
-                        else if (IsBitSet(deviceClad, 10)) _device_class = KUIHelper.BTDeviceType.DISPLAY; 
+                        if (IsBitSet(deviceClass, 21) && IsBitSet(deviceClass, 18) && IsBitSet(deviceClass, 10) && IsBitSet(deviceClass, 14)) _device_class = KUIHelper.BTDeviceType.EARBUDS; 
+                        else if (IsBitSet(deviceClass, 21) && IsBitSet(deviceClass, 18) && IsBitSet(deviceClass, 10)) _device_class = KUIHelper.BTDeviceType.HEADSET; 
+                        else if (!IsBitSet(deviceClass, 11) && IsBitSet(deviceClass, 10) && !IsBitSet(deviceClass, 9) && IsBitSet(deviceClass, 8) && IsBitSet(deviceClass, 14)) _device_class = KUIHelper.BTDeviceType.KEYBOARD; 
+                        else if (IsBitSet(deviceClass, 13) && IsBitSet(deviceClass, 6) && !IsBitSet(deviceClass, 7) && !IsBitSet(deviceClass, 11)) _device_class = KUIHelper.BTDeviceType.KEYBOARD; 
+                        else if (IsBitSet(deviceClass, 12) && !IsBitSet(deviceClass, 11) && IsBitSet(deviceClass, 10) && !IsBitSet(deviceClass, 9) && IsBitSet(deviceClass, 8) && !IsBitSet(deviceClass, 6)) _device_class = KUIHelper.BTDeviceType.MOUSE; 
+                        else if (!IsBitSet(deviceClass, 12) && !IsBitSet(deviceClass, 11) && !IsBitSet(deviceClass, 10) && !IsBitSet(deviceClass, 9) && IsBitSet(deviceClass, 8)) _device_class = KUIHelper.BTDeviceType.LAPTOP; 
+                        else if (!IsBitSet(deviceClass, 12) && !IsBitSet(deviceClass, 11) && IsBitSet(deviceClass, 10) && !IsBitSet(deviceClass, 9) && IsBitSet(deviceClass, 8) && IsBitSet(deviceClass, 7)) _device_class = KUIHelper.BTDeviceType.MOUSE; 
+                        else if (IsBitSet(deviceClass, 10) && IsBitSet(deviceClass, 13)) _device_class = KUIHelper.BTDeviceType.UNKNOWN; 
+                        else if (IsBitSet(deviceClass, 10) && IsBitSet(deviceClass, 2) && IsBitSet(deviceClass, 3)) _device_class = KUIHelper.BTDeviceType.SPEAKER; 
+                        else if (IsBitSet(deviceClass, 10) && IsBitSet(deviceClass, 3) && IsBitSet(deviceClass, 4) && IsBitSet(deviceClass, 5) && IsBitSet(deviceClass, 6) && !IsBitSet(deviceClass, 2)) _device_class = KUIHelper.BTDeviceType.TV; 
+                        else if (IsBitSet(deviceClass, 22) && IsBitSet(deviceClass, 20) && IsBitSet(deviceClass, 19) && IsBitSet(deviceClass, 9)) _device_class = KUIHelper.BTDeviceType.PHONE; 
+                        else if (IsBitSet(deviceClass, 21) && IsBitSet(deviceClass, 10)) _device_class = KUIHelper.BTDeviceType.AUDIO; 
+                        else if (IsBitSet(deviceClass, 10)) _device_class = KUIHelper.BTDeviceType.DISPLAY; 
                         else _device_class = KUIHelper.BTDeviceType.UNKNOWN; 
                     } else { 
                         _device_class = KUIHelper.BTDeviceType.UNKNOWN; }
