@@ -30,7 +30,7 @@ namespace Killer.MVVM.Models
                 return hour;
             }).ToArray();
 
-            labels = occurrences.Select(day => day.TimeBucket.ToLocalTime().Hour.ToString()).ToArray();
+            labels = occurrences.Select(hour => hour.TimeBucket.ToLocalTime().Hour.ToString()).ToArray();
 
             hours = occurrences.Select(hour => (double)hour.NumberOfOccurrences).ToArray();
 
@@ -48,21 +48,21 @@ namespace Killer.MVVM.Models
             {
                 // Matched by day of month only; with the seven-day window that gives a unique
                 // match within one month.
-                var hour = model.LastWeek.FirstOrDefault(obj => obj.TimeBucket.Day == date.Day);
-                if (hour == null)
+                var day = model.LastWeek.FirstOrDefault(obj => obj.TimeBucket.Day == date.Day);
+                if (day == null)
                 {
-                    hour = new NotificationOccurrencesPerTime
+                    day = new NotificationOccurrencesPerTime
                     {
                         TimeBucket = date,
                         NumberOfOccurrences = 0
                     };
                 }
-                return hour;
+                return day;
             }).ToArray();
 
             labels = occurrences.Select(day => day.TimeBucket.DayOfWeek.ToString()).ToArray();
 
-            hours = occurrences.Select(hour => (double)hour.NumberOfOccurrences).ToArray();
+            hours = occurrences.Select(day => (double)day.NumberOfOccurrences).ToArray();
             return (labels.Reverse().ToArray(), hours.Reverse().ToArray());
         }
 
@@ -75,16 +75,16 @@ namespace Killer.MVVM.Models
             {
                 // Matched by whole date, since a 30-day window can span two months that share a
                 // day number, such as the 5th of each.
-                var hour = model.LastMonth.FirstOrDefault(obj => obj.TimeBucket.Date == date);
-                if (hour == null)
+                var day = model.LastMonth.FirstOrDefault(obj => obj.TimeBucket.Date == date);
+                if (day == null)
                 {
-                    hour = new NotificationOccurrencesPerTime
+                    day = new NotificationOccurrencesPerTime
                     {
                         TimeBucket = date,
                         NumberOfOccurrences = 0
                     };
                 }
-                return hour;
+                return day;
             }).ToArray();
 
             labels = occurrences.Select(day => day.TimeBucket.Day.ToString()).ToArray();
