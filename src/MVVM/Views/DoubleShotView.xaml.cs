@@ -78,10 +78,10 @@ namespace Killer.MVVM.Views
 						}
 
 
-						var int_model = viewModel.DoubleShotInterfaceList[i - 2];
+						var interfaceModel = viewModel.DoubleShotInterfaceList[i - 2];
 
-						columns[i].Width = (double)int_model.colWidth;
-						columns[i].Header = int_model.ColumnName;
+						columns[i].Width = interfaceModel.colWidth;
+						columns[i].Header = interfaceModel.ColumnName;
 
 						workingWidth -= columns[i].Width;
 					}

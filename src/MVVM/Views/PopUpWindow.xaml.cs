@@ -104,7 +104,7 @@ namespace Killer.MVVM.Views
 
         private void SetActiveUITheme()
         {
-            int skinMode = ((UIUtils.ServiceHelper)DataAccess.Globals.MainHelper).GetUISkinConfigAttribute((int)UIUtils.ServiceHelper.UISkinConfigAttribute.UIColorMode);
+            int skinMode = DataAccess.Globals.MainHelper.GetUISkinConfigAttribute((int)UIUtils.ServiceHelper.UISkinConfigAttribute.UIColorMode);
             bool darkSwitch = false;
 
             // SystemDefault is resolved to the actual Windows mode. Any result other than Dark or
@@ -135,11 +135,10 @@ namespace Killer.MVVM.Views
             // EnsureHandle creates the native window before it is shown, because
             // DwmSetWindowAttribute needs an HWND.
             var hwnd = new WindowInteropHelper(this).EnsureHandle();
-            int result = 0;
             // The call takes the value by ref, so a local copy is passed. Marshal.SizeOf<bool>()
             // is 4, the size of a Win32 BOOL.
             bool darkmodeEnabled_local = darkmodeEnabled;
-            result = DwmSetWindowAttribute(hwnd, DWMWINDOWATTRIBUTE.DWMWA_USE_IMMERSIVE_DARK_MODE, ref darkmodeEnabled_local, Marshal.SizeOf<bool>());
+            int result = DwmSetWindowAttribute(hwnd, DWMWINDOWATTRIBUTE.DWMWA_USE_IMMERSIVE_DARK_MODE, ref darkmodeEnabled_local, Marshal.SizeOf<bool>());
             // A failing HRESULT is only logged, and the title bar keeps its default colour.
             UIUtils.StaticLogger.logger.SendVerbose(string.Format("ChangeTitleBar DwmSetWindowAttribute {0}, darkmodeEnabled {1}", result, darkmodeEnabled));
         }
