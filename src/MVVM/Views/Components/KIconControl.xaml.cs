@@ -48,7 +48,7 @@ namespace Killer.MVVM.Views.Components
         /// unchanged. The resource must be a DrawingBrush whose Drawing is a DrawingGroup. Only
         /// direct GeometryDrawing children are recoloured.
         /// </summary>
-        public void doColorThings()
+        public void RecolorIcon()
         {
             if (this.IconBrush == null && this.IconBrushName != null)
             {
@@ -58,13 +58,13 @@ namespace Killer.MVVM.Views.Components
 
             if (this.IconBrush != null)
             {
-                foreach (var y in ((DrawingGroup)this.IconBrush.Drawing).Children)
+                foreach (var drawing in ((DrawingGroup)this.IconBrush.Drawing).Children)
                 {
-                    var gD = y as GeometryDrawing;
-                    if (gD != null)
+                    var geometryDrawing = drawing as GeometryDrawing;
+                    if (geometryDrawing != null)
                     {
                         // A null ForegroundBrush removes the fill.
-                        gD.Brush = this.ForegroundBrush;
+                        geometryDrawing.Brush = this.ForegroundBrush;
                     }
                 }
 
@@ -82,8 +82,7 @@ namespace Killer.MVVM.Views.Components
         /// </summary>
         static void UpdateIcon(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var x = d as KIconControl;
-            x.doColorThings();
+            (d as KIconControl).RecolorIcon();
         }
 
     }

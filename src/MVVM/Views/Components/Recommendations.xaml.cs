@@ -29,11 +29,11 @@ namespace Killer.MVVM.Views.Components
 
         private void ActionButton_Click(object sender, RoutedEventArgs e) {
             UIUtils.StaticLogger.logger.SendVerbose("actionbutton clicked");
-            object button = (sender as Button).Tag;
+            object tag = (sender as Button).Tag;
             // The exact type is checked, so any other kind of Tag is ignored.
-            if(button?.GetType() == typeof(UIUtils.NotificationInfo)) {
-                NotificationInfo n = (NotificationInfo)button;
-                Globals.NotificationTbl.ActionClicked(n);
+            if(tag?.GetType() == typeof(UIUtils.NotificationInfo)) {
+                NotificationInfo notification = (NotificationInfo)tag;
+                Globals.NotificationTbl.ActionClicked(notification);
             }
             UIUtils.StaticLogger.logger.SendVerbose("actionbutton " + ((sender as Button).Tag as NotificationInfo)?.apinfo?.SSID);
         }
@@ -43,10 +43,10 @@ namespace Killer.MVVM.Views.Components
         /// </summary>
         private void TrashButton_Click(object sender, RoutedEventArgs e) {
             UIUtils.StaticLogger.logger.SendVerbose("trashbutton clicked");
-            object button = (sender as Button).Tag;
-            if (button?.GetType() == typeof(UIUtils.NotificationInfo)) {
-                NotificationInfo n = (NotificationInfo)button;
-                Globals.NotificationTbl.HideClicked(n);
+            object tag = (sender as Button).Tag;
+            if (tag?.GetType() == typeof(UIUtils.NotificationInfo)) {
+                NotificationInfo notification = (NotificationInfo)tag;
+                Globals.NotificationTbl.HideClicked(notification);
             }
         }
 
