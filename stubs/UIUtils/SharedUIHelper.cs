@@ -230,7 +230,7 @@ namespace UIUtils
         /// </summary>
         public List<IProcessDomainInfo> getProcessList(bool activeOnly)
         {
-            Dictionary<string, IProcessDomainInfo> list = new Dictionary<string, IProcessDomainInfo>(StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, IProcessDomainInfo> processes = new Dictionary<string, IProcessDomainInfo>(StringComparer.OrdinalIgnoreCase);
             foreach (Process process in Process.GetProcesses())
             {
                 using (process)
@@ -246,7 +246,7 @@ namespace UIUtils
                     {
                         name = process.ProcessName;
                     }
-                    if (list.ContainsKey(name))
+                    if (processes.ContainsKey(name))
                     {
                         continue;
                     }
@@ -259,17 +259,17 @@ namespace UIUtils
                     {
                         CopyRule(rule, info);
                     }
-                    list[name] = info;
+                    processes[name] = info;
                 }
             }
             if (!activeOnly)
             {
-                foreach (IProcessDomainInfo rule in _rules.Values.Where(r => !list.ContainsKey(r.Name)))
+                foreach (IProcessDomainInfo rule in _rules.Values.Where(r => !processes.ContainsKey(r.Name)))
                 {
-                    list[rule.Name] = rule;
+                    processes[rule.Name] = rule;
                 }
             }
-            return list.Values.ToList();
+            return processes.Values.ToList();
         }
 
         public void UpdateRule(IProcessDomainInfo info)
