@@ -120,7 +120,7 @@ namespace UIUtils
         protected static bool _bwcEnabled = true;
         protected static GroupBoostState _groupBoostState = GroupBoostState.GROUPBOOSTSTATE_MANUAL_OFF;
 
-        private const int UISKIN_DEFAULT = 2;
+        private const int UISKIN_DEFAULT = (int)SharedUIHelper.UIColorTheme.Midnight;
         private static readonly object _configLock = new object();
         private static Dictionary<string, string> _config;
         private static readonly string _configFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Killer", "UIConfig.json");
