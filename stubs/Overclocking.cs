@@ -102,7 +102,7 @@ namespace Overclocking.Plugin.ClientSDK.v1
             return new SdkClientChannel(logger);
         }
 
-        private static List<SystemCompatibilityFlags> NotRunning()
+        private static List<SystemCompatibilityFlags> NotRunningFlags()
         {
             return new List<SystemCompatibilityFlags>() { SystemCompatibilityFlags.HELPERSERVICE_NOT_RUNNING };
         }
@@ -112,18 +112,18 @@ namespace Overclocking.Plugin.ClientSDK.v1
             return Task.FromResult(new AutoOCPlatformEligibility()
             {
                 IsISOSupportedSystem = false,
-                CompatibilityFlags = NotRunning()
+                CompatibilityFlags = NotRunningFlags()
             });
         }
 
         public Task<AutoOCResult> TurnOnAutoOverclockingAsync()
         {
-            return Task.FromResult(new AutoOCResult() { SystemCompatibilityFlags = NotRunning() });
+            return Task.FromResult(new AutoOCResult() { SystemCompatibilityFlags = NotRunningFlags() });
         }
 
         public Task<AutoOCResult> TurnOffOverclockingAsync()
         {
-            return Task.FromResult(new AutoOCResult() { SystemCompatibilityFlags = NotRunning() });
+            return Task.FromResult(new AutoOCResult() { SystemCompatibilityFlags = NotRunningFlags() });
         }
 
         /// <summary>
