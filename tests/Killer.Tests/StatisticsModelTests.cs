@@ -58,7 +58,7 @@ namespace Killer.Tests
                 }
             };
 
-            var (labels, counts) = GraphDataHelpers.GetLast30Days(model);
+            var (_, counts) = GraphDataHelpers.GetLast30Days(model);
 
             Assert.Equal(4, counts[29]);
         }
